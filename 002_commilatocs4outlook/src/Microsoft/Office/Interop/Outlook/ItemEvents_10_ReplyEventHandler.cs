@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+    /// <summary>
+    /// Setting Cancel to true stops Outlook from creating the reply.
+    /// </summary>
+    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ItemEvents_10_ReplyEventHandler")]
+    public delegate void ItemEvents_10_ReplyEventHandler([In, MarshalAs(UnmanagedType.IDispatch)] object Response, [In, Out] ref bool Cancel);
+}

@@ -1,0 +1,28 @@
+using com.milato.cs4outlook.models.main.dataobjects;
+using System;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// Base for parsers that test text against one regular expression given at construction.
+/// </summary>
+abstract class Parser
+{
+    private Regex _regEx;
+
+    public Parser(String regExPattern)
+    {
+        if (String.IsNullOrEmpty(regExPattern))
+            throw new ArgumentException("Regex pattern is not defined.");
+
+        // The pattern goes through String.Format, so braces in it must be valid format syntax or
+        // this throws.
+        _regEx = new Regex(String.Format(regExPattern));
+    }
+
+    public abstract ParserResponse Parse(string contentToParse);
+
+    internal bool CheckContentByRegex(String content)
+    {
+       	return(_regEx.Match(content).Success);
+	}
+}
