@@ -21,7 +21,11 @@
 //   MailItemClass.Reply() / ReplyAll() / Forward()   raise the item's Reply/ReplyAll/Forward events
 //   InspectorClass.Activate()                        raises the inspector's Activate event
 //   ExplorerClass.Select(items)                      sets the selection, raising SelectionChange
-//   ApplicationClass.Quit()                          raises Application.Quit
+//   ApplicationClass.DoQuit()                        raises Application.Quit
+// Events a host or add-in framework can subscribe: Application.ItemSend / NewMailEx / Quit (shared
+// by all Application objects), Inspectors.NewInspector, Inspector Activate / Close
+// (InspectorEvents_10_Event), Explorer.SelectionChange, Items.ItemAdd, MailItem Reply / ReplyAll /
+// Forward (ItemEvents_10_Event).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,7 +121,6 @@ namespace Microsoft.Office.Interop.Outlook
         string DisplayName { get; }
         string StoreID { get; }
         MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
-        MAPIFolder GetRootFolder();
     }
 
     public interface Folder : MAPIFolder { }
@@ -207,7 +210,6 @@ namespace Microsoft.Office.Interop.Outlook
         string Name { get; }
         string Address { get; }
         int Type { get; set; }
-        bool Resolved { get; }
         AddressEntry AddressEntry { get; }
         bool Resolve();
         void Delete();
@@ -507,25 +509,17 @@ namespace Microsoft.Office.Interop.Outlook
         {
             DisplayName = displayName;
             StoreID = Ids.New();
-            Root = new FolderClass(this, displayName);
             foreach (OlDefaultFolders kind in Enum.GetValues(typeof(OlDefaultFolders)))
                 folders.Add(new FolderClass(this, FolderName(kind)) { Kind = kind });
-            Root.Children.AddRange(folders);
         }
 
         public string DisplayName { get; internal set; }
         public string StoreID { get; private set; }
-        internal FolderClass Root { get; private set; }
         internal IEnumerable<FolderClass> AllFolders { get { return folders; } }
 
         public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType)
         {
             return Folder(FolderType);
-        }
-
-        public MAPIFolder GetRootFolder()
-        {
-            return Root;
         }
 
         internal FolderClass Folder(OlDefaultFolders kind)
@@ -711,7 +705,7 @@ namespace Microsoft.Office.Interop.Outlook
         // Sends without Application.ItemSend, as a message sent below Outlook's object model.
         internal void Submit()
         {
-            if (Recipients.Count == 0)
+            if (Recipients.Count == 0 || !Recipients.ResolveAll())
                 throw new COMException("Outlook does not recognize one or more names.");
             AccountClass account = (AccountClass)SendUsingAccount;
             if (account != null)
@@ -732,7 +726,7 @@ namespace Microsoft.Office.Interop.Outlook
             text.AppendLine("EntryID: " + EntryID);
             text.AppendLine("Subject: " + Subject);
             foreach (Recipient recipient in Recipients)
-                text.AppendLine("Recipient: " + recipient.Address);
+                text.AppendLine("Recipient: " + (recipient.Address ?? recipient.Name));
             foreach (Attachment attachment in Attachments)
                 text.AppendLine("Attachment: " + attachment.FileName);
             foreach (UserProperty property in UserProperties)
@@ -864,7 +858,6 @@ namespace Microsoft.Office.Interop.Outlook
         public string Name { get; internal set; }
         public string Address { get; private set; }
         public int Type { get; set; }
-        public bool Resolved { get { return AddressEntry != null; } }
         public AddressEntry AddressEntry { get; private set; }
 
         // Resolves "address", "Name <address>" or a name that belongs to an account of the session.
