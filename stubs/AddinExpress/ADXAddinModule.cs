@@ -4,8 +4,11 @@
 //       creates the add-in's module class (the assembly's ADXAddinModule subclass), hands it the
 //       host object, and refuses a host the module's SupportedApps does not name;
 //   module.RaiseAddinStartupComplete()   raises AddinStartupComplete;
+//   module.RaiseRibbonBeforeLoad(xml)    raises OnRibbonBeforeLoad, returns the ribbon XML to load;
 //   module.GetContainer().Components     the module's controls (ADXControl: Id, Caption, ...);
-//   control.PerformClick()               clicks a visible, enabled button (raises OnClick).
+//   control.PerformClick()               clicks a visible, enabled button (raises OnClick);
+//   ADXRibbonCommand.PerformAction(), ADXRibbonMenu.PerformCreate(), the Raise... methods of
+//   ADXOutlookAppEvents and ADXOutlookItemsEvents, and of AddinExpress.OL's forms (Forms.cs).
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -43,10 +46,19 @@ namespace AddinExpress.MSO
         public ADXOfficeHostApp SupportedApps { get; set; }
 
         public event EventHandler AddinStartupComplete;
+        public event ADXRibbonBeforeLoad_EventHandler OnRibbonBeforeLoad;
 
         public virtual IContainer GetContainer()
         {
             return null;
+        }
+
+        /// <summary>
+        /// The stand-in host shows the controls straight from the module, so nothing was
+        /// installed in the host that would have to be removed.
+        /// </summary>
+        public virtual void UninstallControls()
+        {
         }
 
         /// <summary>Host side: creates the add-in module of the assembly for this host.</summary>
@@ -65,6 +77,13 @@ namespace AddinExpress.MSO
         public void RaiseAddinStartupComplete()
         {
             AddinStartupComplete?.Invoke(this, EventArgs.Empty);
+        }
+
+        public string RaiseRibbonBeforeLoad(string xml)
+        {
+            ADXRibbonBeforeLoadEventArgs e = new ADXRibbonBeforeLoadEventArgs(xml);
+            OnRibbonBeforeLoad?.Invoke(this, e);
+            return e.Xml;
         }
 
         /// <summary>Registers the add-in for the current user: its assembly under its ProgId.</summary>
