@@ -67,4 +67,15 @@ namespace com.milato.cs4outlook.Annotations
         /// <summary>Method can add new elements to the collection.</summary>
         UpdatedContent = ModifyExistingContent | 4
     }
+
+    /// <summary>
+    /// Marks the method that raises PropertyChanged for the property named in its argument.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+        public NotifyPropertyChangedInvocatorAttribute() { }
+        public NotifyPropertyChangedInvocatorAttribute(string parameterName) { ParameterName = parameterName; }
+        public string ParameterName { get; private set; }
+    }
 }
