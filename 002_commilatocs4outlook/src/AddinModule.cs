@@ -1,6 +1,5 @@
 using com.milato.cs4outlook.Utils;
 using com.milato.cs4outlook.models.main;
-using com.milato.sharedresources.models;
 using CryptshareForOutlook.Logging;
 using Microsoft.Office.Interop.Outlook;
 using NLog;
@@ -24,21 +23,14 @@ using com.milato.cs4outlook.controllers.attachmentmanager;
 using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.custom;
 using com.milato.cs4outlook.custom.main;
-using com.milato.cs4outlook.custom.rest;
 using com.milato.cs4outlook.custom.redemption;
 using com.milato.cs4outlook.custom.restrictions;
 using com.milato.cs4outlook.commands;
-using com.milato.cs4outlook.forms;
 using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.emailclassification;
-using com.milato.cs4outlook.models.exceptions;
-using com.milato.cs4outlook.models.rest.requests;
-using com.milato.cs4outlook.models.settings;
 using com.milato.cs4outlook.models.transferdialog;
-using com.milato.cs4outlook.models.transferteams;
 using com.milato.cs4outlook.windows;
 using com.milato.cs4outlook.views.main;
-using com.milato.cs4outlook.wrappers;
 using com.milato.cs4outlook.languages;
 using Exception = System.Exception;
 

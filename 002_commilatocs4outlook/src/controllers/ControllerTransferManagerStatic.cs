@@ -171,7 +171,7 @@ namespace com.milato.cs4outlook.controllers {
 		/// <summary>
 		/// Fills the general progress bar with colors based on the single files and their respective sizes
 		/// </summary>
-		public static void FillProgressBarPerFile ( UploadProgressItem transProgItem ) {
+		public static void FillProgressBarPerFile ( TransferProgressItem transProgItem ) {
 			// setup progressbar style
 			Style progBarStyle = transProgItem.FindResource ( "ProgressBarStyleSingle" ) as Style;
 

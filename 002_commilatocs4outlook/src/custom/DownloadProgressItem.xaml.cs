@@ -1,10 +1,7 @@
 using com.milato.cs4outlook.commands.transfermanager;
-using com.milato.cs4outlook.connect;
 using com.milato.cs4outlook.custom.circularprogressbar;
 using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.main;
-using com.milato.cs4outlook.ws.soap.dispatch;
-using com.milato.cs4outlook.Workers;
 using NLog;
 using System;
 using System.ComponentModel;
@@ -12,16 +9,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using com.milato.cs4outlook.commands;
-using com.milato.cs4outlook.com;
-using com.milato.cs4outlook.models.settings;
 using com.milato.cs4outlook.Utils;
-using com.milato.cs4outlook.viewmodels.settings;
-using cs4outlook.Properties;
 using Exception = System.Exception;
 using System.Timers;
 using ProgressBar = System.Windows.Controls.ProgressBar;
-using com.milato.cs4outlook.exceptions;
-using sharedResources;
 using Cryptshare.API;
 using Application = System.Windows.Application;
 using DataFormats = System.Windows.DataFormats;
@@ -29,18 +20,12 @@ using DataObject = System.Windows.DataObject;
 using DragDropEffects = System.Windows.DragDropEffects;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
-using com.milato.cs4outlook.HTTP.request;
-using com.milato.cs4outlook.util;
 using Timer = System.Timers.Timer;
 using Microsoft.Office.Interop.Outlook;
-using com.milato.cs4outlook.util.progress;
 using com.milato.cs4outlook.viewmodels;
 using Newtonsoft.Json;
-using com.milato.cs4outlook.validationRules;
 using Option = Microsoft.Office.Interop.Outlook.OlUseWordMail;
 using System.Web;
-using IntegratedPortal;
-using OlWindowState = com.milato.cs4outlook.Utils.OlWindowState;
 
 namespace com.milato.cs4outlook.custom
 {

@@ -1,5 +1,4 @@
 using com.milato.cs4outlook.controllers.main;
-using com.milato.cs4outlook.util;
 using NLog;
 using System;
 using System.CodeDom.Compiler;

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using com.milato.cs4outlook.controllers.attachmentmanager;
 using com.milato.cs4outlook.custom;
 using com.milato.cs4outlook.models.transferdialog.dataobjects;
+using com.milato.cs4outlook.views.attachmentmanager;
 using com.milato.cs4outlook.views.main;
 
 namespace com.milato.cs4outlook.commands.attachmentmanager

@@ -6,7 +6,6 @@ using com.milato.cs4outlook.controllers.settingsdialog;
 using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.main.dataobjects;
-using com.milato.cs4outlook.models.main.modeltypes;
 using com.milato.cs4outlook.models.settingsdialog.dataobjects;
 using System.Windows;
 using com.milato.cs4outlook.windows;

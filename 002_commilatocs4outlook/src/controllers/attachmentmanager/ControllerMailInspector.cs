@@ -459,7 +459,7 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
             log.Info("Requesting terms of use from server...");
 
             // Open client to receive the current terms of use...
-            Client client = _cryptshareService.GetClient(accountSettings);
+            IClient client = _cryptshareService.GetClient(accountSettings);
 
             TermsOfUse termsOfUse = client.RequestTermsOfUse();
 

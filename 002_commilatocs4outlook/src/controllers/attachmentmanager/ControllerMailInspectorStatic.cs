@@ -16,7 +16,6 @@ using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.transferdialog.dataobjects;
-using com.milato.cs4outlook.properties;
 using com.milato.cs4outlook.Utils;
 using com.milato.cs4outlook.views.main;
 using com.milato.cs4outlook.windows;

@@ -17,7 +17,6 @@ using System.Threading;
 using System.ComponentModel;
 using Tomers.WPF.Localization;
 using System.Windows;
-using com.milato.cs4outlook.resources;
 using System.Windows.Threading;
 using System.IO;
 

@@ -1,6 +1,5 @@
 using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.custom.main;
-using com.milato.cs4outlook.Extensions;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.main.dataobjects;
 using NLog;

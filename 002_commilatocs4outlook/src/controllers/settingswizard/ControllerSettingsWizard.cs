@@ -6,7 +6,6 @@ using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.custom.main;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.main.dataobjects;
-using com.milato.cs4outlook.Properties;
 using com.milato.cs4outlook.windows;
 using Microsoft.Office.Interop.Outlook;
 using NLog;

@@ -1,4 +1,3 @@
-using com.milato.cs4outlook.custom.classification.main;
 using com.milato.cs4outlook.custom.main;
 using com.milato.cs4outlook.models.emailclassification;
 using NLog;

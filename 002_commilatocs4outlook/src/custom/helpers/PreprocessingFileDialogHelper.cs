@@ -5,7 +5,6 @@ using Cryptshare.API;
 using Microsoft.Win32;
 using System;
 using System.Windows.Forms;
-using com.milato.cs4outlook.Properties;
 using NLog;
 using Redemption;
 using Outlook = Microsoft.Office.Interop.Outlook;

@@ -1,4 +1,3 @@
-using com.milato.cs4outlook.custom.classification.models;
 using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.settingsdialog.dataobjects;
 

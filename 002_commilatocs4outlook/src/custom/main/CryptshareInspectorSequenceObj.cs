@@ -3,7 +3,6 @@ using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.main.dataobjects;
-using com.milato.cs4outlook.usercontrols.main;
 using com.milato.cs4outlook.views.main;
 using Cryptshare.API;
 using System;

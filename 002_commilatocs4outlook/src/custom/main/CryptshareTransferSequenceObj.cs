@@ -579,12 +579,12 @@ namespace com.milato.cs4outlook.custom.main
                 WpfSubpaneHost.DynamicModelAttachmentManager.IsSent = true;
                 var recipientsListRedux = new List<string>();
                 //Ensure no duplicate recipients
-                foreach (var recipient in recipientsList)
+                foreach (var recipientEntry in recipientsList)
                 {
                     // The comparison here is exact, so it is case-sensitive, unlike the policy
                     // checks above.
-                    if (!recipientsListRedux.Contains(recipient.EmailAddress))
-                        recipientsListRedux.Add(recipient.EmailAddress);
+                    if (!recipientsListRedux.Contains(recipientEntry.EmailAddress))
+                        recipientsListRedux.Add(recipientEntry.EmailAddress);
                 }
 
                 log.Trace("Start to active attachment list ...");

@@ -649,7 +649,7 @@ namespace com.milato.cs4outlook.custom.main
                     // In the delegation case the sender name is cleared, and SetDelegationFields
                     // takes over the sender fields.
                     sentMail.SenderName = "";
-                    DelegationType sendOnBehalfType = accSetObj.SendOnBehalfDelegationType ?? DelegationType.NONE;
+                    DelegationType sendOnBehalfType = accSetObj.SendOnBehalfDelegationType ?? DelegationType.None;
                     ConfidentialMessageHelper.SetDelegationFields(sentMail, sendOnBehalfType, transUplInfoObj, PersistentDataModelUserSettings.Instance.UserAccounts);
 
                 }

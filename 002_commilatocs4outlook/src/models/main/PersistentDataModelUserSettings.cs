@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using com.milato.cs4outlook.controllers.main;
-using com.milato.cs4outlook.globals;
 using com.milato.cs4outlook.models.main.dataobjects;
 using NLog;
 using com.milato.cs4outlook.models.settingsdialog.dataobjects;

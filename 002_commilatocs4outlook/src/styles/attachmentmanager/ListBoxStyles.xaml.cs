@@ -23,7 +23,7 @@ namespace com.milato.cs4outlook.styles.attachmentmanager
             // The remove command runs only when the clicked button's item is an AttachmentObj; the
             // sender is passed on so the command can resolve that item.
             if ((sender as Button).DataContext is AttachmentObj)
-                CustomCommands.ExecuteRemoveAttachmentCommand(sender);
+                CustomCommands.ExecuteRemoveAttachmentCommand(sender, null);
         }
         #endregion
     }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.milato.cs4outlook.controllers;
 using com.milato.cs4outlook.custom.helpers;
-using com.milato.cs4outlook.globals;
-using com.milato.cs4outlook.plugin;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using System.Xml.Serialization;
 

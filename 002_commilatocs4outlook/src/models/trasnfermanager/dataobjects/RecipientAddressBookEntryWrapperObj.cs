@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Microsoft.Office.Interop.Outlook;
-using com.milato.sharedresources.presentation.models;
 
 namespace com.milato.cs4outlook.models.trasnfermanager.dataobjects
 {
