@@ -13,6 +13,7 @@
 //
 // Host-side operations (plain public members, for a host program driving the stand-in):
 //   ApplicationClass.Session / .Inspectors / .MainExplorer   the shared objects
+//   ApplicationClass.UiLanguageId                    the UI language id LanguageSettings answers
 //   NameSpaceClass.AddAccount(name, smtpAddress)     adds an account (the first one owns the default store)
 //   ApplicationClass.Deliver(from, fromName, to, subject, body, headers)
 //                                                    puts a received mail into the Inbox, raising
@@ -83,6 +84,7 @@ namespace Microsoft.Office.Interop.Outlook
         Inspector ActiveInspector();
         Explorer ActiveExplorer();
         Inspectors Inspectors { get; }
+        Microsoft.Office.Core.LanguageSettings LanguageSettings { get; }
     }
 
     public interface ApplicationEvents_11_Event
@@ -350,6 +352,9 @@ namespace Microsoft.Office.Interop.Outlook
         public NameSpace Session { get { return session; } }
         public Inspectors Inspectors { get { return inspectors; } }
         public ExplorerClass MainExplorer { get { return explorer; } }
+        /// <summary>Host side: Outlook's UI language id (1033 = English (United States) unless set).</summary>
+        public static int UiLanguageId = 1033;
+        public Microsoft.Office.Core.LanguageSettings LanguageSettings { get { return new Microsoft.Office.Core.LanguageSettingsClass(UiLanguageId); } }
 
         public NameSpace GetNamespace(string Type)
         {
