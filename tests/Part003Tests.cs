@@ -10,6 +10,7 @@ using Xunit;
 
 namespace tests
 {
+    [Collection("Outlook stand-in process")]
     public class Part003Tests : IDisposable
     {
         private const string SendButton = "adxBackstageRegularButton1_sendWithSyvario";

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace tests
 {
+    [Collection("Outlook stand-in process")]
     public class Part004Tests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "t004-" + Guid.NewGuid().ToString("N"));
