@@ -110,7 +110,7 @@ namespace com.milato.cs4outlook.controllers {
 		/// <summary>
 		/// Prepares and opens the upload cancel dialog and expands the related upload progress item
 		/// </summary>
-		public static void ShowUploadProgressCancelDialog ( UploadProgressCancelItem uploadProgCancelItem, TransferUploadInfoObj transferUploadInfoObj, UploadProgressItem uploadProgressItem ) {
+		public static void ShowUploadProgressCancelDialog ( UploadProgressCancelItem uploadProgCancelItem, TransferUploadInfoObj transferUploadInfoObj, TransferProgressItem uploadProgressItem ) {
 			uploadProgCancelItem.PrepareUploadProgressCancelItem ( transferUploadInfoObj );
 			uploadProgCancelItem.OpenDialog ();
 
@@ -344,14 +344,14 @@ namespace com.milato.cs4outlook.controllers {
 					}
 
 					// get progress item
-					UploadProgressItem uploadProgressItem = UIHelper.FindChild<UploadProgressItem> ( uiElement );
+					TransferProgressItem uploadProgressItem = UIHelper.FindChild<TransferProgressItem> ( uiElement );
 					if ( uploadProgressItem == null ) {
 						_logger.Debug ( "uploadProgressItem is null. Continue loop." );
 						continue;
 					}
 
-					UploadProgressItemViewModel reqUploadProgressItemViewModel = uploadProgressItem?.DataContext as UploadProgressItemViewModel;
-					if ( reqUploadProgressItemViewModel != null && reqUploadProgressItemViewModel.TransferUploadInfoObj.TrackingId.Equals ( trackingId ) ) {
+					TransferUploadInfoObj reqTransferUploadInfoObj = uploadProgressItem?.DataContext as TransferUploadInfoObj;
+					if ( reqTransferUploadInfoObj != null && reqTransferUploadInfoObj.TrackingId.Equals ( trackingId ) ) {
 						_logger.Info ( "UploadProgressItem was found and will be expanded." );
 						uploadProgressItem.borderHighlight.Visibility = Visibility.Visible;
 

@@ -72,6 +72,11 @@ namespace com.milato.cs4outlook.custom
                 closeDialiog.Visibility = Visibility.Visible;
         }
 
+        private void btnShowDownloadPassword_Click(object sender, RoutedEventArgs e)
+        {
+            ControllerTransferManagerStatic.ShowCredentialsDialog(windowsCredentialsInput);
+        }
+
         private void UserControl_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
             borderHighlight.Visibility = Visibility.Visible;
