@@ -104,6 +104,7 @@ namespace Microsoft.Office.Interop.Outlook
         Stores Stores { get; }
         Accounts Accounts { get; }
         Recipient CurrentUser { get; }
+        Recipient CreateRecipient(string RecipientName);
         Categories Categories { get; }
         OlExchangeConnectionMode ExchangeConnectionMode { get; }
         MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
@@ -432,6 +433,12 @@ namespace Microsoft.Office.Interop.Outlook
         public OlExchangeConnectionMode ExchangeConnectionMode { get { return OlExchangeConnectionMode.olNoExchange; } }
         public object MAPIOBJECT { get { return this; } }
         public Recipient CurrentUser { get { return accounts.Count == 0 ? null : accounts[0].CurrentUser; } }
+
+        // A recipient of no mail, resolved like a mail's recipients.
+        public Recipient CreateRecipient(string RecipientName)
+        {
+            return new RecipientClass(null, RecipientName, RecipientName);
+        }
         internal IList<StoreClass> StoreList { get { return stores; } }
         internal IList<AccountClass> AccountList { get { return accounts; } }
         internal StoreClass DefaultStore { get { return stores[0]; } }

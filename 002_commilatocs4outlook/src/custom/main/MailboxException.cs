@@ -1,4 +1,5 @@
 using System;
+using com.milato.cs4outlook.custom;
 using System.Runtime.Serialization;
 
 namespace com.milato.cs4outlook.custom.main
@@ -8,7 +9,7 @@ namespace com.milato.cs4outlook.custom.main
     /// deserialized.
     /// </summary>
     [Serializable]
-    public class MailboxException : Exception
+    public class MailboxException : CustomException
     {
         public MailboxException()
         {

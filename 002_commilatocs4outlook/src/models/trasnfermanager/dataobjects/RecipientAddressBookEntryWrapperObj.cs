@@ -77,6 +77,13 @@ namespace com.milato.cs4outlook.models.trasnfermanager.dataobjects
         [XmlIgnore]
         public List<Tuple<string, string>> ListOfTelephoneNumbers { get; set; }
 
+        /// <summary>First and last names the address book holds for the address.</summary>
+        [XmlIgnore]
+        public List<string> ListFirstNames { get; } = new List<string>();
+
+        [XmlIgnore]
+        public List<string> ListLastNames { get; } = new List<string>();
+
         /// <summary>
         /// Builds a new list on every read, as "(Item1) Item2" for each tuple. Throws if
         /// ListOfTelephoneNumbers has been set to null.
