@@ -43,11 +43,15 @@ namespace com.milato.cs4outlook.custom
         public Brush CustomBorder { get; set; }
 
         public CustomPlate() {
-            InitializeComponent();
+            // The plate's look (customplate.xaml: one grid) is built here: the markup compiler
+            // forbids x:Name on content given to a control whose own look is compiled XAML (MC3093),
+            // and the views name what they put in the plate.
+            Grid PanelContent = new Grid();
+            Content = PanelContent;
             this.DataContext = this;
             // Points Children at the inner grid's collection, so content placed in the plate lands
-            // in PanelContent. This must follow InitializeComponent, which creates PanelContent.
-            this.Children = this.PanelContent.Children;
+            // in PanelContent.
+            this.Children = PanelContent.Children;
             CustomBackGround=(System.Windows.Media.SolidColorBrush)(new System.Windows.Media.BrushConverter().ConvertFrom("#f5f6f7"));
             CustomBorder = (System.Windows.Media.SolidColorBrush)(new System.Windows.Media.BrushConverter().ConvertFrom("#d9d9d9"));
         }
