@@ -166,6 +166,7 @@ namespace Microsoft.Office.Interop.Outlook
     public interface _MailItem
     {
         string EntryID { get; }
+        DateTime ReceivedTime { get; }
         string Subject { get; set; }
         string Body { get; set; }
         string HTMLBody { get; set; }
