@@ -65,6 +65,15 @@ namespace com.milato.cs4outlook.custom.helpers
             return Convert.ToBoolean(EmailDataHelper.GetCS4OPROPS<object>(mailItem, "CS4OPROPS-SensitiveInformation"));
         }
 
+        /// <summary>The attachments of the mail together, in megabytes.</summary>
+        public static double GetEmailAttachmentSizeMegabyte(this Outlook.MailItem mail)
+        {
+            double size = 0;
+            foreach (Outlook.Attachment attachment in mail.Attachments)
+                size += attachment.Size;
+            return size / 1024 / 1024;
+        }
+
         public static bool IsRevocationNotification(this Outlook.MailItem mail)
         {
             log.Trace("Checking if the Outlook mail item is revocation email...");
