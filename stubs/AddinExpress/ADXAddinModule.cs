@@ -64,7 +64,11 @@ namespace AddinExpress.MSO
         /// <summary>Host side: creates the add-in module of the assembly for this host.</summary>
         public static ADXAddinModule Load(string assemblyPath, object hostApplication, ADXOfficeHostApp hostApp, int hostMajorVersion)
         {
-            Type moduleType = Assembly.LoadFrom(assemblyPath).GetExportedTypes()
+            Type[] types;
+            // Under Mono an add-in with WPF types cannot load those (no PresentationFramework); the rest still can.
+            try { types = Assembly.LoadFrom(assemblyPath).GetExportedTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null && t.IsPublic).ToArray(); }
+            Type moduleType = types
                 .First(t => t.IsSubclassOf(typeof(ADXAddinModule)) && !t.IsAbstract);
             ADXAddinModule module = (ADXAddinModule)Activator.CreateInstance(moduleType);
             if ((module.SupportedApps & hostApp) == 0)

@@ -16,6 +16,8 @@ namespace com.milato.cs4outlook.Services
     internal class TemplateService
     {
         internal const string TransferRevocationTemplateName = "revocation";
+        // The server leaves this token for the add-in, which puts the user's own HTML in its place.
+        private const string CLIENT_MESSAGE_REPLACEMENT = "$message";
 
         private static readonly Logger log = LogManager.GetCurrentClassLogger();
         private readonly ICryptshareService _cryptshareService;
@@ -45,7 +47,7 @@ namespace com.milato.cs4outlook.Services
                 new TemplateReplacement(NotificationMailPlaceHolder.ServerUrl, replacement.ServerUrl),
                 new TemplateReplacement(NotificationMailPlaceHolder.MessageSubject, replacement.Subject),
                 new TemplateReplacement(NotificationMailPlaceHolder.TrackingId, replacement.TrackingId),
-                new TemplateReplacement(NotificationMailPlaceHolder.MessageBody, replacement.HtmlBody),
+                new TemplateReplacement(NotificationMailPlaceHolder.MessageBody, CLIENT_MESSAGE_REPLACEMENT),
                 new TemplateReplacement(NotificationMailPlaceHolder.ListRecipientsTO, replacement.RecipientsTo),
                 new TemplateReplacement(NotificationMailPlaceHolder.ListRecipientsCC, replacement.RecipientsCc),
                 new TemplateReplacement(NotificationMailPlaceHolder.ListFiles, replacement.FileNames)
@@ -53,7 +55,7 @@ namespace com.milato.cs4outlook.Services
 
             var templates = _cryptshareService.GetClient(account).RequestEmailTemplate(TransferRevocationTemplateName,
                 new Dictionary<ICollection<string>, ICollection<TemplateReplacement>> { { recipients, replacements } }, culture, format);
-            return templates[recipients];
+            return templates[recipients].Replace(CLIENT_MESSAGE_REPLACEMENT, replacement.HtmlBody);
         }
     }
 }
