@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using com.milato.cs4outlook.commands.transferdialog;
-using com.milato.cs4outlook.controllers.transferdialog;
 
 namespace com.milato.cs4outlook.custom.transferdialog
 {
@@ -26,7 +25,7 @@ namespace com.milato.cs4outlook.custom.transferdialog
 
         private void cbNumberEntry_Changed(object sender, RoutedEventArgs e)
         {
-            ControllerViewNumberSelection.UpdateSelectedTelephoneNumber(UIHelper.FindVisualParent<RecipientNumberItem>(this));
+            UIHelper.FindVisualParent<RecipientNumberItem>(this)?.NumbersChanged();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using com.milato.cs4outlook.commands.transferdialog;
 using com.milato.cs4outlook.controllers.transferdialog;
+using com.milato.cs4outlook.models.trasnfermanager.dataobjects;
 
 namespace com.milato.cs4outlook.custom.transferdialog
 {
@@ -26,7 +27,18 @@ namespace com.milato.cs4outlook.custom.transferdialog
             if (firstNumberInputItem.cbNumberEntry.Items.Count > 0)
                 firstNumberInputItem.cbNumberEntry.SelectedIndex = 0;
             ControllerViewNumberSelection.InitiateNumberItem(this);
+            NumbersChanged();
+        }
+
+        /// <summary>
+        /// Takes the numbers now entered into the recipient's selection; a recipient with at least
+        /// one number has content, which the start command asks for when numbers are mandatory.
+        /// </summary>
+        internal void NumbersChanged()
+        {
             ControllerViewNumberSelection.UpdateSelectedTelephoneNumber(this);
+            if (DataContext is RecipientAddressBookEntryWrapperObj contact)
+                contact.HasContent = contact.SelectedTelephoneNumbers.Count > 0;
         }
 
         private void cbSelected_Click(object sender, RoutedEventArgs e)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -65,10 +66,17 @@ namespace com.milato.cs4outlook.views.main
             DynamicModelAttachmentManager.Attachments.Clear();
         }
 
+        /// <summary>
+        /// The texts also change from background work (zipping), so the labels are set on the
+        /// pane's own thread.
+        /// </summary>
         private void DynamicModelAttachmentManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            cpBar.lbState.Content = DynamicModelAttachmentManager.CircularProgressBarContent;
-            cpBar.lbState2.Content = DynamicModelAttachmentManager.CircularProgressBarContent2;
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                cpBar.lbState.Content = DynamicModelAttachmentManager.CircularProgressBarContent;
+                cpBar.lbState2.Content = DynamicModelAttachmentManager.CircularProgressBarContent2;
+            }));
         }
 
         private void UserControl_Drop(object sender, DragEventArgs e)
