@@ -25,7 +25,9 @@ namespace com.milato.cs4outlook.custom
             bool correct = false;
             try
             {
-                using (var context = new PrincipalContext(ContextType.Machine))
+                // A local account is checked against this machine, a domain account against its domain.
+                bool local = string.Equals(Environment.UserDomainName, Environment.MachineName, StringComparison.OrdinalIgnoreCase);
+                using (var context = local ? new PrincipalContext(ContextType.Machine) : new PrincipalContext(ContextType.Domain, Environment.UserDomainName))
                     correct = context.ValidateCredentials(Environment.UserName, pbWindowsPassword.Password);
             }
             catch (Exception exc)
