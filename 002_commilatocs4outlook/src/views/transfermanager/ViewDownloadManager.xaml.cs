@@ -1,4 +1,5 @@
 using com.milato.cs4outlook.controllers;
+using com.milato.cs4outlook.viewmodels;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -18,6 +19,14 @@ namespace com.milato.cs4outlook.views.transfermanager
         {
             // The controller is static, so it is handed this view instance to work on.
             ControllerDownloadManagerStatic.ListAvailableFolderForSearch(this);
+        }
+
+        /// <summary>
+        /// A new account choice filters the list to that account.
+        /// </summary>
+        private void cbAvailableAccounts_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as WPFSubpaneHostExplorerViewModel)?.AccountSelectionChangedCommand.Execute(null);
         }
     }
 }

@@ -42,5 +42,13 @@ namespace com.milato.cs4outlook.views.transfermanager
                     model.DeleteUploadListCommand.Execute(null);
             }
         }
+
+        /// <summary>
+        /// A new account choice filters the list to that account.
+        /// </summary>
+        private void cbAvailableAccounts_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as WPFSubpaneHostExplorerViewModel)?.AccountSelectionChangedCommand.Execute(null);
+        }
     }
 }
