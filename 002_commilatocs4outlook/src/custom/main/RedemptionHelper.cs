@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using AddinExpress.MSO;
+using AddinExpress.OL;
 using com.milato.cs4outlook.custom.helpers;
 using com.milato.cs4outlook.custom.redemption;
 using com.milato.cs4outlook.models.emailclassification;
+using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.main.dataobjects;
 using com.milato.cs4outlook.models.settingsdialog.dataobjects;
+using com.milato.cs4outlook.models.transferdialog.dataobjects;
 using NLog;
 using Redemption;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -27,7 +32,12 @@ namespace com.milato.cs4outlook.custom.main
         /// <summary>The transport headers (PR_TRANSPORT_MESSAGE_HEADERS) of a received mail.</summary>
         private const string TransportHeadersTag = "http://schemas.microsoft.com/mapi/proptag/0x007D001F";
 
+        /// <summary>The content id (PR_ATTACH_CONTENT_ID) an HTML body refers to as "cid:".</summary>
+        private const string ContentIdTag = "http://schemas.microsoft.com/mapi/proptag/0x3712001F";
+
         private static RDOSession _session;
+
+        private static string TempFolder => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Temp\CS4O-Temp\";
 
         private static Outlook.Application OutlookApp => (Outlook.Application)ADXAddinModule.CurrentInstance.HostApplication;
 
@@ -172,6 +182,126 @@ namespace com.milato.cs4outlook.custom.main
             mail.CopyTo(copy);
             copy.Save();
             return copy;
+        }
+        /// <summary>
+        /// Saves the mail's file attachments to its temp folder (named by its EntryID). Pictures
+        /// the HTML body shows inline stay with the body and are left out. Each tuple holds the
+        /// temp path, the attachment's file name and its position in the mail; null when the
+        /// attachments could not be saved.
+        /// </summary>
+        public static List<Tuple<string, string, int>> GetEmailAttachmentsAndSaveToTemp(Outlook.MailItem mail, ADXOlForm form)
+        {
+            try
+            {
+                var saved = new List<Tuple<string, string, int>>();
+                int position = 0;
+                foreach (Outlook.Attachment attachment in mail.Attachments)
+                {
+                    position++;
+                    if (IsInlinePicture(attachment, mail))
+                        continue;
+                    saved.Add(Tuple.Create(SaveSingleAttachmentToTemp(attachment, mail), attachment.FileName, position));
+                }
+                log.Debug("{0} attachments saved to temp.", saved.Count);
+                return saved;
+            }
+            catch (Exception e)
+            {
+                log.Error(e, "Failed to save the attachments of the mail to temp.");
+                return null;
+            }
+        }
+
+        /// <summary>Saves one attachment into the mail's temp folder; returns the path.</summary>
+        public static string SaveSingleAttachmentToTemp(Outlook.Attachment attachment, Outlook.MailItem olMailItem)
+        {
+            if (string.IsNullOrEmpty(olMailItem.EntryID))
+                olMailItem.Save();
+            string folder = TempFolder + olMailItem.EntryID + @"\";
+            Directory.CreateDirectory(folder);
+            string path = folder + attachment.FileName;
+            attachment.SaveAsFile(path);
+            return path;
+        }
+
+        /// <summary>
+        /// Removes from the mail the attachments taken over (by file name), or, with no list, every
+        /// attachment but the inline pictures. Without a mail, the mail of the active compose window.
+        /// </summary>
+        public static void RemoveAllAttachments(Outlook.MailItem olMailItem = null, List<Tuple<string, string, int>> addedAttachments = null)
+        {
+            Outlook.MailItem mail = olMailItem ?? OutlookApp.ActiveInspector()?.CurrentItem as Outlook.MailItem;
+            if (mail == null)
+                return;
+            foreach (Outlook.Attachment attachment in mail.Attachments.Cast<Outlook.Attachment>().ToList())
+            {
+                bool remove = addedAttachments != null
+                    ? addedAttachments.Any(x => x.Item2 == attachment.FileName)
+                    : !IsInlinePicture(attachment, mail);
+                if (remove)
+                    attachment.Delete();
+            }
+        }
+
+        /// <summary>
+        /// Puts the listed files back on the mail of the active compose window as normal
+        /// attachments; false when that failed.
+        /// </summary>
+        public static bool AddOlEmailAttachments(ObservableCollection<AttachmentObj> attachments)
+        {
+            try
+            {
+                var mail = (Outlook.MailItem)OutlookApp.ActiveInspector().CurrentItem;
+                foreach (AttachmentObj attachment in attachments)
+                    mail.Attachments.Add(attachment.FilePath, Outlook.OlAttachmentType.olByValue);
+                return true;
+            }
+            catch (Exception e)
+            {
+                log.Error(e, "Failed to attach the files to the mail.");
+                return false;
+            }
+        }
+
+        public static void AddEmailAttachments(RDOMail mail, IEnumerable<string> filePaths)
+        {
+            foreach (string path in filePaths)
+                mail.Attachments.Add(path);
+            mail.Save();
+        }
+
+        public static void AddEmailAttachments(RDOMail mail, IEnumerable<AttachmentObj> files)
+        {
+            AddEmailAttachments(mail, files.Select(x => x.FilePath));
+        }
+
+        /// <summary>
+        /// Saves the message as an internet mail file (encrypted_message.eml) into a new temp
+        /// folder of its own; returns the path.
+        /// </summary>
+        public static string SaveEmlToTemp(RDOMail mail, TransferSettingsObj transferSettings)
+        {
+            string folder = TempFolder + Guid.NewGuid().ToString("N") + @"\";
+            Directory.CreateDirectory(folder);
+            string path = folder + ConstantsModel.CONFIDENTIAL_MESSAGE_NAMING.First();
+            mail.SaveAs(path, rdoSaveAsType.olRFC822);
+            return path;
+        }
+
+        /// <summary>A picture the HTML body shows through its content id.</summary>
+        private static bool IsInlinePicture(Outlook.Attachment attachment, Outlook.MailItem mail)
+        {
+            string contentId;
+            try
+            {
+                contentId = attachment.PropertyAccessor.GetProperty(ContentIdTag) as string;
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                return false;
+            }
+            return !string.IsNullOrEmpty(contentId) && mail.BodyFormat == Outlook.OlBodyFormat.olFormatHTML
+                   && (mail.HTMLBody ?? "").IndexOf("cid:" + contentId, StringComparison.OrdinalIgnoreCase) >= 0;
         }
     }
 }
