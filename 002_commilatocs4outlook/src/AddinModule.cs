@@ -24,7 +24,6 @@ using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.custom;
 using com.milato.cs4outlook.custom.main;
 using com.milato.cs4outlook.custom.redemption;
-using com.milato.cs4outlook.custom.restrictions;
 using com.milato.cs4outlook.commands;
 using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.emailclassification;
