@@ -943,7 +943,7 @@ namespace com.milato.cs4outlook
                 //language designer tool requires localized appdata too so should always be done
                 foreach (FileInfo fileInfo in fileInfos)
                 {
-                    if (!File.Exists(Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo))
+                    if (!File.Exists(Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo.Name))
                     {
                         //new language pack is being used for the first time => copy it and update Dictionary
                         string tmpLangVer = String.Format("{0}.{1}", 20, 0);
@@ -954,12 +954,12 @@ namespace com.milato.cs4outlook
                             PersistentDataModelUserSettings.Instance.AvailableGuiLanguages.Remove(tmpLablel);
                         PersistentDataModelUserSettings.Instance.AvailableGuiLanguages.Add(tmpLablel, new LangValuePair(float.Parse(tmpLangVer, CultureInfo.InvariantCulture.NumberFormat), 0));
 
-                        File.Copy(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), @"languages\") + fileInfo, Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo);
+                        File.Copy(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), @"languages\") + fileInfo.Name, Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo.Name);
                     }
                     else //language pack was already in use => check for latest language pack (appdata pack could be outtaded after installing an update of the add-in)
                     {
                         log.Trace("Started to check if appdate language resources outtaded {0} ...", fileInfo);
-                        XDocument appdataXDoc = XDocument.Load(Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo);
+                        XDocument appdataXDoc = XDocument.Load(Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo.Name);
                         // This stays 0 when the appdata pack has no readable timestamp. Any real
                         // build timestamp is then larger, so the corrupt pack gets overwritten.
                         double appXmlTimestamp = 0;
@@ -971,7 +971,7 @@ namespace com.milato.cs4outlook
                         {
                             log.Warn(exc, "Language pack {0} seems to be corrupt and will be overwritten", fileInfo);
                         }
-                        XDocument assemblyXDoc = XDocument.Load(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), @"languages\") + fileInfo);
+                        XDocument assemblyXDoc = XDocument.Load(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), @"languages\") + fileInfo.Name);
                         // A missing or non-numeric timestamp in the installed pack throws here.
                         // The outer catch then stops the rest of the language setup.
                         double asmXmlTimestamp = Convert.ToDouble(assemblyXDoc.Root.Attribute("UNIXBuildTimeStamp").Value);
@@ -981,7 +981,7 @@ namespace com.milato.cs4outlook
                         {
                             log.Trace("Appdata language resources are outdated!");
                             log.Trace("Start to overwrite appdata language resources ...");
-                            File.Copy(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), @"languages\") + fileInfo, Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo, true);
+                            File.Copy(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), @"languages\") + fileInfo.Name, Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), @"languages\") + fileInfo.Name, true);
                             log.Trace("Finished to overwrite appdata language resources!");
                         }
                         else

@@ -14,6 +14,7 @@
 // Host-side operations (plain public members, for a host program driving the stand-in):
 //   ApplicationClass.Session / .Inspectors / .MainExplorer   the shared objects
 //   ApplicationClass.UiLanguageId                    the UI language id LanguageSettings answers
+//   ApplicationClass.Windowless                      Outlook runs without a main window: no active explorer
 //   NameSpaceClass.AddAccount(name, smtpAddress)     adds an account (the first one owns the default store)
 //   ApplicationClass.Deliver(from, fromName, to, subject, body, headers)
 //                                                    puts a received mail into the Inbox, raising
@@ -373,9 +374,12 @@ namespace Microsoft.Office.Interop.Outlook
             return inspectors.Active;
         }
 
+        /// <summary>Host side: Outlook started without a main window (by another program); ActiveExplorer answers null.</summary>
+        public static bool Windowless;
+
         public Explorer ActiveExplorer()
         {
-            return explorer;
+            return Windowless ? null : explorer;
         }
 
         public MailItemClass Deliver(string from, string fromName, string to, string subject, string body, IDictionary<string, string> headers = null)

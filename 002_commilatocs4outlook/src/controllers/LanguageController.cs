@@ -205,8 +205,8 @@ namespace com.milato.cs4outlook.controllers
 
                 foreach (FileInfo fileInfo in fileInfoArray)
                 {
-                    File.Copy(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), "languages/") + fileInfo,
-                              Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), "languages/") + fileInfo);
+                    File.Copy(Path.Combine(ControllerSystemIOStatic.GetApplicationLocation(), "languages/") + fileInfo.Name,
+                              Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(), "languages/") + fileInfo.Name);
                 }
             }
             catch (Exception ex)
