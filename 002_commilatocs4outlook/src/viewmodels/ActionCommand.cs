@@ -6,7 +6,7 @@ namespace com.milato.cs4outlook.viewmodels
     /// <summary>
     /// A command that runs an action of its view model with the command parameter.
     /// </summary>
-    internal class ActionCommand : ICommand
+    public class ActionCommand : ICommand
     {
         private readonly Action<object> _action;
 

@@ -1,5 +1,3 @@
-using System;
-using System.Windows.Input;
 using com.milato.cs4outlook.models.main;
 
 namespace com.milato.cs4outlook.viewmodels
@@ -7,29 +5,11 @@ namespace com.milato.cs4outlook.viewmodels
     /// <summary>
     /// Hides (parameter true) or shows the downloaded and expired transfers; without a parameter it turns the current state over.
     /// </summary>
-    public class HideCompletedDownloadsCommand : ICommand
+    public class HideCompletedDownloadsCommand : ActionCommand
     {
-        private readonly WPFSubpaneHostExplorerViewModel _viewModel;
-
         public HideCompletedDownloadsCommand(WPFSubpaneHostExplorerViewModel viewModel)
+            : base(parameter => viewModel.HideCompletedDownloadsFromDownloadList(parameter is bool hide ? hide : !(PersistentDataModelUserSettings.Instance?.HideCompletedDownloads ?? viewModel.HideCompletedDownloads)))
         {
-            _viewModel = viewModel;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _viewModel.HideCompletedDownloadsFromDownloadList(parameter is bool hide ? hide : !(PersistentDataModelUserSettings.Instance?.HideCompletedDownloads ?? _viewModel.HideCompletedDownloads));
         }
     }
 }

@@ -1,34 +1,13 @@
-using System;
-using System.Windows.Input;
-
 namespace com.milato.cs4outlook.viewmodels
 {
     /// <summary>
     /// Lists all uploads, beyond the configured list size.
     /// </summary>
-    public class ShowAllUploadsCommand : ICommand
+    public class ShowAllUploadsCommand : ActionCommand
     {
-        private readonly WPFSubpaneHostExplorerViewModel _viewModel;
-
         public ShowAllUploadsCommand(WPFSubpaneHostExplorerViewModel viewModel)
+            : base(parameter => viewModel.ShowAllUploads())
         {
-            _viewModel = viewModel;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _viewModel.ShowAllUploads();
         }
     }
 }

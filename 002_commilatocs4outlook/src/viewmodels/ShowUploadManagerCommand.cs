@@ -1,35 +1,15 @@
-using System;
 using System.Windows;
-using System.Windows.Input;
 
 namespace com.milato.cs4outlook.viewmodels
 {
     /// <summary>
     /// Switches the transfer manager to the uploads.
     /// </summary>
-    public class ShowUploadManagerCommand : ICommand
+    public class ShowUploadManagerCommand : ActionCommand
     {
-        private readonly WPFSubpaneHostExplorerViewModel _viewModel;
-
         public ShowUploadManagerCommand(WPFSubpaneHostExplorerViewModel viewModel)
+            : base(parameter => viewModel.ShowUploadManagerView = Visibility.Visible)
         {
-            _viewModel = viewModel;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _viewModel.ShowUploadManagerView = Visibility.Visible;
         }
     }
 }
