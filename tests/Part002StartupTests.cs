@@ -1,10 +1,15 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using AddinExpress.MSO;
 using com.milato.cs4outlook;
+using com.milato.cs4outlook.controllers.main;
+using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.main;
+using com.milato.cs4outlook.models.transferdialog;
+using Microsoft.Win32;
 using Tomers.WPF.Localization;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -106,6 +111,81 @@ namespace tests
             Assert.True(module.adxRibbonButton_CryptshareTransferManager.Enabled);
             Assert.False(module.adxRibbonButton_MakeAWish.Visible);
             Assert.False(module.adxRibbonButton_MakeAWish.Enabled);
+        }
+        [Fact]
+        public void J31_StartupTakesOverTheEarlierVersionAndSwitchesItOff()
+        {
+            // the test process's machine registry is a folder beside the tests (MONO_REGISTRY_PATH, tests.csproj)
+            Assert.NotNull(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"));
+            UserConfig("<UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly>");
+            // what the earlier version left: its uninstall entry, its add-in registration and its settings in app data
+            string uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{" + Guid.NewGuid() + "}";
+            string addin = @"Software\Microsoft\Office\Outlook\Addins\CS4Outlook.AddinModule";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(uninstall))
+                key.SetValue("DisplayName", "Cryptshare for Outlook");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(addin))
+                key.SetValue("LoadBehavior", 3);
+            string v1 = Path.Combine(home, "config", "Cryptshare for Outlook");
+            Directory.CreateDirectory(v1);
+            File.WriteAllText(Path.Combine(v1, "CS4OutlookUserConfig.xml"), "<cs4outlook><configuration>"
+                + "<entry id=\"url\" userenabled=\"false\">https://v1.example.org</entry><entry id=\"proxy_url\" userenabled=\"true\">proxy.example.org</entry>"
+                + "<entry id=\"proxy_port\" userenabled=\"true\">3128</entry><entry id=\"proxy_checked\" userenabled=\"true\">true</entry></configuration></cs4outlook>");
+            File.WriteAllText(Path.Combine(v1, "CS4OutlookUserPref.xml"), "<cs4outlook><preferences><entry id=\"phone\">+49 170 1234567</entry></preferences></cs4outlook>");
+            try
+            {
+                Start();
+
+                var account = Assert.Single(PersistentDataModelUserSettings.Instance.UserAccounts);
+                Assert.Equal("https://v1.example.org", account.ServerUrl);
+                Assert.Equal("+49 170 1234567", account.SenderPhone);
+                Assert.Equal(ProxyTypes.DefinedProxy, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyType);
+                Assert.Equal(3128, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyPort);
+                Assert.Contains("https://v1.example.org", File.ReadAllText(Path.Combine(AppData, "CS4OutlookUserConfig.xml")));
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(addin))
+                    Assert.Equal(0, key.GetValue("LoadBehavior"));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(uninstall, false);
+                Registry.LocalMachine.DeleteSubKeyTree(addin, false);
+            }
+        }
+
+        /// <summary>
+        /// The label menu comes from the classification file beside the add-in, chosen by the sender account's server.
+        /// Picking a label stops at AddinModule.StartSendWithCryptshare, whose body names the compose pane's WPF types (Mono
+        /// cannot compile it); the send-time rules (header, subject, lists, category) run only with that pane (SendButtonPressed).
+        /// </summary>
+        [Fact]
+        public void J10_ComposeMailGetsTheLabelsOfItsAccountsServerPreselected()
+        {
+            string file = Path.Combine(Path.GetDirectoryName(typeof(AddinModule).Assembly.Location), "CS4OutlookEmailClassifications.xml");
+            var session = (Outlook.NameSpaceClass)new Outlook.Application().Session;
+            string sender = session.Accounts.Count > 0 ? session.Accounts[1].SmtpAddress : session.AddAccount("Classifier", "classifier@example.com").SmtpAddress;
+            UserConfig("<UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly><UserAccounts><AccountSettingsObj><EMailAddress>" + sender
+                + "</EMailAddress><ServerUrl>https://transfer.example.com</ServerUrl></AccountSettingsObj></UserAccounts>");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configurationfiles", "CS4OutlookEmailClassifications.xml"), file, true);
+            try
+            {
+                AddinModule module = Start();
+                var mail = (Outlook.MailItem)module.OutlookApp.CreateItem(Outlook.OlItemType.olMailItem);
+                mail.Display();
+                // the new-inspector handler ends by releasing the mail (no COM object here), after its work
+                Assert.Throws<ArgumentException>(() => AddinModuleEvents.Instance.adxOutlookEvents.RaiseNewInspector(module.OutlookApp.ActiveInspector(), "Drafts"));
+
+                var menu = module.adxRibbonMenu_EmailClassification;
+                Assert.True(menu.Enabled);
+                Assert.Equal("Internal", menu.ScreenTip);
+                Assert.Equal(6, menu.Image);
+                menu.PerformCreate();
+                Assert.Equal(new[] { "Public", "Internal", "Confidential" }, menu.Controls.OfType<ADXRibbonButton>().Select(b => b.Caption));
+                mail.Close(Outlook.OlInspectorClose.olDiscard);
+            }
+            finally
+            {
+                File.Delete(file);
+                PersistentDataModelEmailClassification.Instance.IsClassificationFeatureActive = false;
+            }
         }
     }
 }

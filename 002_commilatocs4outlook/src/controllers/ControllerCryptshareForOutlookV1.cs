@@ -28,9 +28,8 @@ namespace com.milato.cs4outlook.controllers
                 {
                     using (RegistryKey subKey = key.OpenSubKey(subKeyName))
                     {
-                        // The lookup uses "Displayname"; entries without that value get an empty
-                        // name and never match.
-                        object detectDisplayName = subKey.GetValue("Displayname");
+                        // Entries without a display name get an empty name and never match.
+                        object detectDisplayName = subKey.GetValue("DisplayName");
                         String displayName = "";
                         if (detectDisplayName != null)
                         {
@@ -67,7 +66,7 @@ namespace com.milato.cs4outlook.controllers
                 {
                     // Every add-in key containing this text is switched off, not only one, and the
                     // progId argument is not consulted.
-                    if (subKeyName.Contains("CS4Outlook.AddinModule"))
+                    if (subKeyName.IndexOf("CS4Outlook.AddinModule", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         using (RegistryKey subKey = registryKey.OpenSubKey(subKeyName, true))
                         {
