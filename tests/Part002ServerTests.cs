@@ -6,10 +6,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using com.milato.cs4outlook;
 using com.milato.cs4outlook.controllers.main;
+using com.milato.cs4outlook.custom;
+using com.milato.cs4outlook.custom.helpers;
 using com.milato.cs4outlook.custom.main;
+using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.main.dataobjects;
 using com.milato.cs4outlook.models.settingsdialog.dataobjects;
@@ -23,6 +27,7 @@ using Tomers.WPF.Localization;
 using NLog;
 using NLog.Config;
 using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace tests
 {
@@ -61,10 +66,10 @@ namespace tests
             File.WriteAllText(path, config.ToString());
         }
 
-        /// <summary>The verification code of the last mail the server sent to the address.</summary>
-        public string VerificationCode(string address) =>
-            Directory.GetFiles(Path.Combine(State, "outbox")).OrderBy(f => f).Select(File.ReadAllLines)
-                .Where(l => l.Contains("To: " + address)).Last().First(l => l.StartsWith("X-Vericode: ")).Substring(12);
+        /// <summary>The header block of the last mail the server sent to the address.</summary>
+        public string MailHeaders(string address) =>
+            Directory.GetFiles(Path.Combine(State, "outbox")).OrderBy(f => f).Select(File.ReadAllText)
+                .Last(t => t.Contains("To: " + address + "\r\n")).Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None)[0];
 
         public void Dispose()
         {
@@ -73,15 +78,20 @@ namespace tests
         }
     }
 
+    /// <summary>The server jobs of part 002 through the add-in's code, against the server stand-in.</summary>
     [Collection("Outlook stand-in process")]
     public class Part002ServerTests : IDisposable
     {
         private readonly ServerProcess server = new ServerProcess();
         private readonly string store = Path.Combine(Path.GetTempPath(), "t002store-" + Guid.NewGuid().ToString("N"));
+        private readonly string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly AccountSettingsObj account;
 
         public Part002ServerTests()
         {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(store, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(store, "data"));
             LanguageContext.Instance.Culture = new System.Globalization.CultureInfo("en-GB");
             LanguageDictionary.RegisterDictionary(LanguageContext.Instance.Culture,
                 new XmlLanguageDictionary(Path.Combine(ServerProcess.Root, "002_commilatocs4outlook", "languages", "en-GB.xml")));
@@ -97,14 +107,26 @@ namespace tests
         public void Dispose()
         {
             server.Dispose();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
             try { Directory.Delete(store, true); } catch (Exception) { }
         }
 
         private Client Verified(Client client, string address)
         {
             client.RequestSenderVerification();
-            client.ConfirmSenderVerification(server.VerificationCode(address));
+            client.ConfirmSenderVerification(Regex.Match(server.MailHeaders(address), "X-Vericode: (.*)").Groups[1].Value.Trim());
             return client;
+        }
+
+        /// <summary>The add-in module loaded into the Outlook stand-in, with the account's mailbox.</summary>
+        private Outlook.ApplicationClass Outlook()
+        {
+            var outlook = new Outlook.Application();
+            if (!outlook.Session.Accounts.Cast<Outlook.Account>().Any(a => a.SmtpAddress == account.EMailAddress))
+                ((Outlook.NameSpaceClass)outlook.Session).AddAccount("Alice", account.EMailAddress);
+            Part002StartupTests.Load(outlook);
+            return (Outlook.ApplicationClass)outlook;
         }
 
         [Fact]
@@ -155,15 +177,19 @@ namespace tests
         }
 
         [Fact]
-        public void J3_SenderVerificationRefusesAWrongCodeAndAcceptsTheMailedOne()
+        public void J3_TheMailedCodeVerifiesTheSenderAndAWrongOneIsRefused()
         {
+            var outlook = Outlook();
             var client = ControllerServerIOStatic.GenerateClient(account);
             Assert.False(ControllerServerIOStatic.GetVerificationState(client).Verified);
             client.RequestSenderVerification();
-            var error = Assert.Throws<CryptshareServerException>(() => client.ConfirmSenderVerification("000000x"));
-            Assert.Equal(20, error.Code);
-            client.RequestSenderVerification();
-            client.ConfirmSenderVerification(server.VerificationCode(account.EMailAddress));
+            Assert.Equal(20, Assert.Throws<CryptshareServerException>(() => client.ConfirmSenderVerification("000000x")).Code);
+            Assert.False(ControllerServerIOStatic.GetVerificationState(client).Verified);
+
+            // The server's mail arrives with its transport headers; the add-in reads the code from them.
+            var mail = outlook.Deliver("noreply@localhost", null, account.EMailAddress, "Verification", "");
+            mail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001F", server.MailHeaders(account.EMailAddress));
+            client.ConfirmSenderVerification(RedemptionHelper.SearchForHeaderTag("X-Vericode", null, mail));
             Assert.True(ControllerServerIOStatic.GetVerificationState(ControllerServerIOStatic.GenerateClient(account)).Verified);
         }
 
@@ -201,20 +227,36 @@ namespace tests
         }
 
         [Fact]
+        public void PolicyDeclinedRecipientsReachTheTransferSequencesPolicyObject()
+        {
+            server.Config(c => c["PolicyRules"][0]["Recipients"] = new JArray("*@example.org"));
+            var client = ControllerServerIOStatic.GenerateClient(account);
+            // CheckPolicyRequirements copies the server's policy into the add-in's wrapper by property name.
+            var policy = new WrapperPolicyObj();
+            ObjectHelper.CopyProperties(client.RequestPolicy(new[] { "bob@example.org", "eve@example.net" }), policy);
+            Assert.Equal(new[] { "eve@example.net" }, policy.FailedEmailAddresses);
+            Assert.Equal(2048, policy.TransferLimit);
+            Assert.Equal(QuickMode.Enabled, policy.QuickMode);
+            Assert.Contains(PasswordMode.Generated, policy.AllowedStandardPasswordModes);
+        }
+
+        [Fact]
         public void J11_RevocationIsOnlyForTheOwnTransferAndItsNoticeComesFromTheServerTemplate()
         {
-            var file = Path.Combine(store, "report.pdf");
-            Directory.CreateDirectory(store);
-            File.WriteAllText(file, "content");
             var client = Verified(ControllerServerIOStatic.GenerateClient(account), account.EMailAddress);
+            var file = Path.Combine(Directory.CreateDirectory(store).FullName, "report.pdf");
+            File.WriteAllText(file, "content");
             string trackingId = null, url = null;
             var done = new ManualResetEvent(false);
+            // as the transfer sequence uploads: expiry moved into server time, no mails from the server
             client.BeginTransfer(new Transfer
             {
-                Recipients = new List<Recipient> { new Recipient("bob@example.org", false) }, Files = new List<string> { file },
-                ExpirationDate = DateTime.Now.AddDays(3), Subject = "Report", PasswordMode = PasswordMode.None
-            }, null, (urls, smtp, pw, error, id) => { trackingId = id; url = urls.Values.Single(); done.Set(); }, e => done.Set(), null, 0, null);
+                Recipients = new List<Recipient> { new Recipient("bob@example.org", false) }, Files = new List<string> { file }, Subject = "Report",
+                PasswordMode = PasswordMode.NoPassword, SendEmails = false,
+                ExpirationDate = TimeHelper.CalculateTimeDifferenceOfServerAndClient(DateTime.Now.AddDays(3), ControllerServerIOStatic.GetServerTime(client), DateTime.Now)
+            }, null, (urls, smtp, pw, error, id) => { trackingId = id; url = urls.Values.Single(); done.Set(); }, e => done.Set(), null, 3000, null);
             Assert.True(done.WaitOne(30000));
+            Assert.Contains("report.pdf", new WebClient().DownloadString(url));
 
             var mallory = Verified(ControllerServerIOStatic.GenerateClient("mallory@example.com", server.Url), "mallory@example.com");
             Assert.Equal(41, Assert.Throws<CryptshareServerException>(() => ControllerServerIOStatic.RevokeTransfer(mallory, trackingId)).Code);
@@ -233,10 +275,8 @@ namespace tests
         [Fact]
         public void J21_RequestResponseDraftLinksTheServerUploadPage()
         {
-            var outlook = new Microsoft.Office.Interop.Outlook.Application();
-            ((Microsoft.Office.Interop.Outlook.NameSpaceClass)outlook.Session).AddAccount("Alice", account.EMailAddress);
-            AddinExpress.MSO.ADXAddinModule.Load(typeof(CompatibilityService).Assembly.Location, outlook, AddinExpress.MSO.ADXOfficeHostApp.ohaOutlook, 16);
-            var received = ((Microsoft.Office.Interop.Outlook.ApplicationClass)outlook).Deliver("bob@example.org", "Bob Builder", account.EMailAddress, "Hello", "<p>hi</p>");
+            var outlook = Outlook();
+            var received = outlook.Deliver("bob@example.org", "Bob Builder", account.EMailAddress, "Hello", "<p>hi</p>");
             var context = new ItemContextService(PersistentDataModelUserSettings.Instance);
             var service = new CreateNotificationMailService();
 
@@ -247,8 +287,8 @@ namespace tests
             context.SetLastSelectedMailItem(received);
             context.SetIsSingleSelection(true);
             service.ShowRequestResponseMail(context);
-            var draft = (Microsoft.Office.Interop.Outlook.MailItem)outlook.ActiveInspector().CurrentItem;
-            Assert.Equal("bob@example.org", draft.Recipients.Cast<Microsoft.Office.Interop.Outlook.Recipient>().Single().Name);
+            var draft = (Outlook.MailItem)outlook.ActiveInspector().CurrentItem;
+            Assert.Equal("bob@example.org", draft.Recipients.Cast<Outlook.Recipient>().Single().Name);
             Assert.Contains("Hello Bob Builder", draft.HTMLBody);
             Assert.Contains(server.Url + "/upload?to=alice%40example.com&from=bob%40example.org", draft.HTMLBody);
         }

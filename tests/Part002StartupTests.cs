@@ -44,21 +44,28 @@ namespace tests
         }
 
         /// <summary>
-        /// Loads the add-in into the Outlook stand-in and raises Outlook's start-up, until the add-in says it is done.
+        /// Loads the add-in into the Outlook stand-in.
         /// Under Mono the module's constructor stops after InitializeComponent, at the list of VerificationService
         /// (a class with a WPF field: no PresentationCore here); the module object it made, with all its controls and
         /// events, is carried on with, as the host would have.
         /// </summary>
+        internal static AddinModule Load(Outlook.Application outlook)
+        {
+            var stop = Assert.ThrowsAny<Exception>(() => ADXAddinModule.Load(typeof(AddinModule).Assembly.Location, outlook, ADXOfficeHostApp.ohaOutlook, 16));
+            Assert.Contains("PresentationCore", stop.ToString());
+            var module = AddinModule.CurrentInstance;
+            typeof(ADXAddinModule).GetProperty("HostApplication").SetValue(module, outlook);
+            return module;
+        }
+
+        /// <summary>Loads the add-in and raises Outlook's start-up, until the add-in says it is done.</summary>
         private static AddinModule Start()
         {
             var outlook = new Outlook.Application();
             // With a main window the start-up's worker ends by releasing the explorer, which refuses the
             // stand-in's object (no COM object) on a pool thread: that would end the test process.
             Outlook.ApplicationClass.Windowless = true;
-            var stop = Assert.ThrowsAny<Exception>(() => ADXAddinModule.Load(typeof(AddinModule).Assembly.Location, outlook, ADXOfficeHostApp.ohaOutlook, 16));
-            Assert.Contains("PresentationCore", stop.ToString());
-            var module = AddinModule.CurrentInstance;
-            typeof(ADXAddinModule).GetProperty("HostApplication").SetValue(module, outlook);
+            var module = Load(outlook);
             AddinModuleEvents.Instance.adxOutlookEvents.RaiseStartup();
             for (int i = 0; i < 300 && !module.StartProcedureFinished; i++)
                 Thread.Sleep(100);
