@@ -58,7 +58,9 @@ namespace outlookhost
             if (args.Length > 0)
                 ((NameSpaceClass)outlook.Session).AddAccount(args.Length > 1 ? args[1] : args[0], args[0]);
 
-            module = ADXAddinModule.Load(typeof(AddinModule).Assembly.Location, outlook, ADXOfficeHostApp.ohaOutlook, OutlookMajorVersion);
+            Run("load", () => module = ADXAddinModule.Load(typeof(AddinModule).Assembly.Location, outlook, ADXOfficeHostApp.ohaOutlook, OutlookMajorVersion));
+            if (module == null)
+                return 1;
             ADXOutlookAppEvents appEvents = Components().OfType<ADXOutlookAppEvents>().Single();
             ConnectEvents(appEvents);
             Run("ribbon load", () => module.RaiseRibbonBeforeLoad(RibbonXml().ToString()));
