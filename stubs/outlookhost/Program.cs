@@ -74,7 +74,7 @@ namespace outlookhost
                 string line;
                 while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                     ui.Send(_ => Run(line.Trim(), () => Execute(line.Trim())), null);
-                ui.Send(_ => { Run("quit", outlook.DoQuit); Application.ExitThread(); }, null);
+                ui.Send(_ => { outlook.DoQuit(); Application.ExitThread(); }, null);
             }) { IsBackground = true };
             input.Start();
             Application.Run();
@@ -86,24 +86,30 @@ namespace outlookhost
             return module.GetContainer().Components.Cast<Component>();
         }
 
-        // The framework's part: Outlook's events reach the module as ADX events.
+        // The framework's part: Outlook's events reach the module as ADX events; an exception of the add-in is
+        // reported and does not stop Outlook's own work.
         private static void ConnectEvents(ADXOutlookAppEvents appEvents)
         {
-            outlook.ItemSend += (object item, ref bool cancel) => cancel = !appEvents.RaiseItemSend(item);
-            outlook.NewMailEx += appEvents.RaiseNewMailEx;
-            outlook.Quit += appEvents.RaiseQuit;
+            outlook.ItemSend += (object item, ref bool cancel) =>
+            {
+                bool send = true;
+                Run("ItemSend", () => send = appEvents.RaiseItemSend(item));
+                cancel = !send;
+            };
+            outlook.NewMailEx += ids => Run("NewMailEx", () => appEvents.RaiseNewMailEx(ids));
+            outlook.Quit += () => Run("Quit", appEvents.RaiseQuit);
             outlook.Inspectors.NewInspector += inspector =>
             {
                 string folder = ((InspectorClass)inspector).Item.Folder?.Name ?? "";
-                ((InspectorEvents_10_Event)inspector).Activate += () => appEvents.RaiseInspectorActivate(inspector, folder);
-                ((InspectorEvents_10_Event)inspector).Close += () => appEvents.RaiseInspectorClose(inspector, folder);
-                appEvents.RaiseNewInspector(inspector, folder);
+                ((InspectorEvents_10_Event)inspector).Activate += () => Run("InspectorActivate", () => appEvents.RaiseInspectorActivate(inspector, folder));
+                ((InspectorEvents_10_Event)inspector).Close += () => Run("InspectorClose", () => appEvents.RaiseInspectorClose(inspector, folder));
+                Run("NewInspector", () => appEvents.RaiseNewInspector(inspector, folder));
             };
             foreach (Store store in outlook.Session.Stores)
                 foreach (OlDefaultFolders kind in Enum.GetValues(typeof(OlDefaultFolders)))
                 {
                     MAPIFolder folder = store.GetDefaultFolder(kind);
-                    ((FolderClass)folder).ItemAdd += item => ADXOutlookItemsEvents.RaiseItemAdd(folder, item);
+                    ((FolderClass)folder).ItemAdd += item => Run("ItemAdd", () => ADXOutlookItemsEvents.RaiseItemAdd(folder, item));
                 }
         }
 
