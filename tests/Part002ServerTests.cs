@@ -187,8 +187,9 @@ namespace tests
             Assert.False(ControllerServerIOStatic.GetVerificationState(client).Verified);
 
             // The server's mail arrives with its transport headers; the add-in reads the code from them.
-            var mail = outlook.Deliver("noreply@localhost", null, account.EMailAddress, "Verification", "");
-            mail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001F", server.MailHeaders(account.EMailAddress));
+            var headers = server.MailHeaders(account.EMailAddress).Split(new[] { "\r\n" }, StringSplitOptions.None)
+                .Select(l => l.Split(new[] { ": " }, 2, StringSplitOptions.None)).ToDictionary(h => h[0], h => h[1]);
+            var mail = outlook.Deliver("noreply@localhost", null, account.EMailAddress, "Verification", "", headers);
             client.ConfirmSenderVerification(RedemptionHelper.SearchForHeaderTag("X-Vericode", null, mail));
             Assert.True(ControllerServerIOStatic.GetVerificationState(ControllerServerIOStatic.GenerateClient(account)).Verified);
         }

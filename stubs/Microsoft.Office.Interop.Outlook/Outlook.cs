@@ -18,7 +18,8 @@
 //   NameSpaceClass.AddAccount(name, smtpAddress)     adds an account (the first one owns the default store)
 //   ApplicationClass.Deliver(from, fromName, to, subject, body, headers)
 //                                                    puts a received mail into the Inbox, raising
-//                                                    Items.ItemAdd and Application.NewMailEx
+//                                                    Items.ItemAdd and Application.NewMailEx; the
+//                                                    headers also form its transport header block
 //   MailItemClass.Display() / Send() / Close(..)     open a compose window, send, close it
 //   MailItemClass.Reply() / ReplyAll() / Forward()   raise the item's Reply/ReplyAll/Forward events
 //   InspectorClass.Activate()                        raises the inspector's Activate event
@@ -391,8 +392,12 @@ namespace Microsoft.Office.Interop.Outlook
             mail.SentOn = mail.ReceivedTime = DateTime.Now;
             mail.UnRead = true;
             if (headers != null)
+            {
                 foreach (KeyValuePair<string, string> header in headers)
                     mail.Fields[MailItemClass.HeaderSchema + header.Key] = header.Value;
+                // PR_TRANSPORT_MESSAGE_HEADERS: the header block as the transport received it.
+                mail.Fields["http://schemas.microsoft.com/mapi/proptag/0x007D001F"] = string.Concat(headers.Select(h => h.Key + ": " + h.Value + "\r\n"));
+            }
             StoreClass store = session.StoreOf(to);
             mail.MoveTo(store.Folder(OlDefaultFolders.olFolderInbox));
             newMailEx?.Invoke(mail.EntryID);
