@@ -1,8 +1,7 @@
 // Stand-in for the add-in framework's Outlook forms (AddinExpress.OL), with only the members the
 // Outlook add-in calls. A forms collection item creates its form class (FormClassName, looked up
 // in the loaded assemblies) once per Outlook window it is applied to, and raises the form's
-// ADXBeforeFormShow each time. The host raises a click on a form's close button with
-// form.RaiseCloseButtonClick() (hides the form unless the add-in sets CloseForm to false).
+// ADXBeforeFormShow each time.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -50,16 +49,6 @@ namespace AddinExpress.OL
         public void RaiseBeforeFormShow()
         {
             ADXBeforeFormShow?.Invoke();
-        }
-
-        /// <summary>Host side: the close button was clicked; true when the form was closed.</summary>
-        public bool RaiseCloseButtonClick()
-        {
-            ADXCloseButtonClickEventArgs e = new ADXCloseButtonClickEventArgs();
-            ADXCloseButtonClick?.Invoke(this, e);
-            if (e.CloseForm)
-                Hide();
-            return e.CloseForm;
         }
     }
 

@@ -77,11 +77,6 @@ namespace AddinExpress.MSO
             InspectorClose?.Invoke(this, inspector, folderName);
         }
 
-        public void RaiseExplorerSelectionChange(object explorer)
-        {
-            ExplorerSelectionChange?.Invoke(this, explorer);
-        }
-
         public void RaiseNewMailEx(string entryIDCollection)
         {
             NewMailEx?.Invoke(this, entryIDCollection);

@@ -12,7 +12,7 @@
 // OUTLOOK_STANDIN_DISPLAY_DIR names a folder, writes it there as <EntryID>.txt.
 //
 // Host-side operations (plain public members, for a host program driving the stand-in):
-//   ApplicationClass.Session / .Inspectors / .MainExplorer   the shared objects
+//   ApplicationClass.Session / .Inspectors          the shared objects
 //   ApplicationClass.UiLanguageId                    the UI language id LanguageSettings answers
 //   ApplicationClass.Windowless                      Outlook runs without a main window: no active explorer
 //   NameSpaceClass.AddAccount(name, smtpAddress)     adds an account (the first one owns the default store)
@@ -21,14 +21,12 @@
 //                                                    Items.ItemAdd and Application.NewMailEx; the
 //                                                    headers also form its transport header block
 //   MailItemClass.Display() / Send() / Close(..)     open a compose window, send, close it
-//   MailItemClass.Reply() / ReplyAll() / Forward()   raise the item's Reply/ReplyAll/Forward events
 //   InspectorClass.Activate()                        raises the inspector's Activate event
-//   ExplorerClass.Select(items)                      sets the selection, raising SelectionChange
 //   ApplicationClass.DoQuit()                        raises Application.Quit
 // Events a host or add-in framework can subscribe: Application.ItemSend / NewMailEx / Quit (shared
 // by all Application objects), Inspectors.NewInspector, Inspector Activate / Close
-// (InspectorEvents_10_Event), Explorer.SelectionChange, Items.ItemAdd, MailItem Reply / ReplyAll /
-// Forward (ItemEvents_10_Event).
+// (InspectorEvents_10_Event), Items.ItemAdd. MailItem Reply / ReplyAll / Forward (ItemEvents_10_Event)
+// take handlers but are never raised: nothing here replies or forwards.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -73,7 +71,6 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void InspectorsEvents_NewInspectorEventHandler(Inspector Inspector);
     public delegate void InspectorEvents_10_ActivateEventHandler();
     public delegate void InspectorEvents_10_CloseEventHandler();
-    public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
     public delegate void ItemsEvents_ItemAddEventHandler(object Item);
 
     public interface _Application
@@ -190,7 +187,6 @@ namespace Microsoft.Office.Interop.Outlook
         void Display(object Modal = null);
         void Close(OlInspectorClose SaveMode);
         void Delete();
-        object Move(MAPIFolder DestFldr);
     }
 
     public interface ItemEvents_10_Event
@@ -302,16 +298,10 @@ namespace Microsoft.Office.Interop.Outlook
     {
         NameSpace Session { get; }
         Selection Selection { get; }
-        MAPIFolder CurrentFolder { get; }
         void Activate();
     }
 
-    public interface ExplorerEvents_10_Event
-    {
-        event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
-    }
-
-    public interface Explorer : _Explorer, ExplorerEvents_10_Event { }
+    public interface Explorer : _Explorer { }
 
     public interface Selection : IEnumerable
     {
@@ -355,7 +345,6 @@ namespace Microsoft.Office.Interop.Outlook
         public string Version { get { return "16.0.0.0"; } }
         public NameSpace Session { get { return session; } }
         public Inspectors Inspectors { get { return inspectors; } }
-        public ExplorerClass MainExplorer { get { return explorer; } }
         /// <summary>Host side: Outlook's UI language id (1033 = English (United States) unless set).</summary>
         public static int UiLanguageId = 1033;
         public Microsoft.Office.Core.LanguageSettings LanguageSettings { get { return new Microsoft.Office.Core.LanguageSettingsClass(UiLanguageId); } }
@@ -418,7 +407,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         internal static NameSpaceClass SharedSession { get { return session; } }
         internal static InspectorsClass SharedInspectors { get { return inspectors; } }
-        internal static ExplorerClass SharedExplorer { get { return explorer; } }
     }
 
     public class NameSpaceClass : NameSpace
@@ -436,7 +424,6 @@ namespace Microsoft.Office.Interop.Outlook
             stores.Add(new StoreClass("Outlook"));
         }
 
-        public bool LoggedOn { get; private set; }
         public Stores Stores { get { return storesObject; } }
         public Accounts Accounts { get { return accountsObject; } }
         public Categories Categories { get { return categories; } }
@@ -455,7 +442,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         public void Logon(object Profile, object Password, object ShowDialog, object NewSession)
         {
-            LoggedOn = true;
         }
 
         public AccountClass AddAccount(string displayName, string smtpAddress)
@@ -582,9 +568,9 @@ namespace Microsoft.Office.Interop.Outlook
         internal StoreClass StoreObject { get; private set; }
         internal OlDefaultFolders? Kind { get; set; }
 
+        // Shows the folder in Outlook's main window; the stand-in has no window.
         public void Display()
         {
-            ApplicationClass.SharedExplorer.CurrentFolderObject = this;
         }
 
         internal void Add(MailItemClass item)
@@ -630,9 +616,6 @@ namespace Microsoft.Office.Interop.Outlook
         private string htmlBody;
         private string body;
         private AccountClass sendUsingAccount;
-        private ItemEvents_10_ReplyEventHandler reply;
-        private ItemEvents_10_ReplyAllEventHandler replyAll;
-        private ItemEvents_10_ForwardEventHandler forward;
 
         public MailItemClass()
         {
@@ -643,9 +626,9 @@ namespace Microsoft.Office.Interop.Outlook
             BodyFormat = OlBodyFormat.olFormatHTML;
         }
 
-        event ItemEvents_10_ReplyEventHandler ItemEvents_10_Event.Reply { add { reply += value; } remove { reply -= value; } }
-        event ItemEvents_10_ReplyAllEventHandler ItemEvents_10_Event.ReplyAll { add { replyAll += value; } remove { replyAll -= value; } }
-        event ItemEvents_10_ForwardEventHandler ItemEvents_10_Event.Forward { add { forward += value; } remove { forward -= value; } }
+        event ItemEvents_10_ReplyEventHandler ItemEvents_10_Event.Reply { add { } remove { } }
+        event ItemEvents_10_ReplyAllEventHandler ItemEvents_10_Event.ReplyAll { add { } remove { } }
+        event ItemEvents_10_ForwardEventHandler ItemEvents_10_Event.Forward { add { } remove { } }
 
         public string EntryID { get; private set; }
         public string Subject { get; set; }
@@ -779,12 +762,6 @@ namespace Microsoft.Office.Interop.Outlook
                 MoveTo(Folder.StoreObject.Folder(OlDefaultFolders.olFolderDeletedItems));
         }
 
-        public object Move(MAPIFolder DestFldr)
-        {
-            MoveTo((FolderClass)DestFldr);
-            return this;
-        }
-
         internal void Remove()
         {
             Folder?.Contents.Remove(this);
@@ -798,40 +775,6 @@ namespace Microsoft.Office.Interop.Outlook
             if (EntryID == null)
                 EntryID = Ids.New();
             target.Add(this);
-        }
-
-        public MailItemClass Reply()
-        {
-            return Respond("RE: ", false, (object response, ref bool cancel) => reply?.Invoke(response, ref cancel));
-        }
-
-        public MailItemClass ReplyAll()
-        {
-            return Respond("RE: ", true, (object response, ref bool cancel) => replyAll?.Invoke(response, ref cancel));
-        }
-
-        public MailItemClass Forward()
-        {
-            return Respond("FW: ", null, (object response, ref bool cancel) => forward?.Invoke(response, ref cancel));
-        }
-
-        private delegate void Raise(object response, ref bool cancel);
-
-        // toAll: null = forward (no recipients), false = sender only, true = sender and recipients.
-        private MailItemClass Respond(string prefix, bool? toAll, Raise raise)
-        {
-            MailItemClass response = new MailItemClass { Subject = prefix + Subject, HTMLBody = HTMLBody, sendUsingAccount = sendUsingAccount };
-            if (toAll != null && SenderEmailAddress != null)
-                response.Recipients.Add(SenderEmailAddress);
-            if (toAll == true)
-                foreach (Recipient recipient in Recipients)
-                    response.Recipients.Add(recipient.Address);
-            bool cancel = false;
-            raise(response, ref cancel);
-            if (cancel)
-                return null;
-            response.Display();
-            return response;
         }
     }
 
@@ -1191,22 +1134,12 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class ExplorerClass : Explorer, Selection
     {
-        private List<object> selection = new List<object>();
-
-        public event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
+        private readonly List<object> selection = new List<object>();
 
         public NameSpace Session { get { return ApplicationClass.SharedSession; } }
         public Selection Selection { get { return this; } }
-        public MAPIFolder CurrentFolder { get { return CurrentFolderObject ?? ApplicationClass.SharedSession.DefaultStore.Folder(OlDefaultFolders.olFolderInbox); } }
-        internal FolderClass CurrentFolderObject { get; set; }
 
         public void Activate() { }
-
-        public void Select(params object[] items)
-        {
-            selection = items.ToList();
-            SelectionChange?.Invoke();
-        }
 
         int Selection.Count { get { return selection.Count; } }
         object Selection.this[object Index] { get { return Ids.At(selection, Index); } }
