@@ -1,5 +1,4 @@
 using System;
-using com.milato.cs4outlook.custom;
 using System.Runtime.Serialization;
 
 namespace com.milato.cs4outlook.custom.main
