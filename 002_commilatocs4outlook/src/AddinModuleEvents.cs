@@ -37,7 +37,7 @@ namespace com.milato.cs4outlook {
         #region ADX
 
         internal static AddinModuleEvents Instance { get; private set; }
-        public OutlookItemsEventsClass OutlookItemEvents { get; private set; }
+        public OutlookItemEventsClass OutlookItemEvents { get; private set; }
         internal List<OutlookItemsEventsClass> OutlookItemsEventList { get; set; }
         internal ADXOutlookAppEvents adxOutlookEvents { get; private set; }
 
@@ -79,7 +79,7 @@ namespace com.milato.cs4outlook {
         /// Exception: Outlook 2007does not support events on the Items class, the event handling via AddinExpress has to be used. see: https://docs.microsoft.com/de-de/dotnet/framework/interop/regsitering-for-event-reliably
         /// </summary>
         private void RegisterOutlookEvents() {
-            OutlookItemEvents = new OutlookItemsEventsClass(addinModuleInstance);
+            OutlookItemEvents = new OutlookItemEventsClass(addinModuleInstance);
 
             // Check if the menubar should be visible on startup
             addinModuleInstance.ToggleRibbonMenuVisibility(

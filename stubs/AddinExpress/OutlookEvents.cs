@@ -1,11 +1,13 @@
 // Stand-in for the add-in framework's Outlook events (AddinExpress.MSO), with only the members
 // the Outlook add-in calls. The host raises the application events through the Raise... methods
 // of ADXOutlookAppEvents, and a new item in a folder through ADXOutlookItemsEvents.RaiseItemAdd;
-// the Outlook objects are passed as object.
+// the Outlook objects are passed as object. ADXOutlookItemEvents hooks the events of the one mail
+// it is connected to, which the Outlook stand-in's mail raises.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Microsoft.Office.Interop.Outlook;
 
 namespace AddinExpress.MSO
 {
@@ -131,6 +133,78 @@ namespace AddinExpress.MSO
                 targets = connected.Where(c => c.folder == folder).ToArray();
             foreach (ADXOutlookItemsEvents target in targets)
                 target.ItemAdd(item, folder);
+        }
+    }
+
+    /// <summary>
+    /// Events of the one mail it is connected to (close, attachment added, forward). Subclasses
+    /// override the events they handle.
+    /// </summary>
+    public class ADXOutlookItemEvents : IDisposable
+    {
+        private ItemEvents_10_Event events;
+
+        public ADXOutlookItemEvents(ADXAddinModule module)
+        {
+        }
+
+        /// <summary>The connected item.</summary>
+        public object ItemObj { get; private set; }
+
+        /// <summary>Connects to item; with eventsEnabled false nothing is raised.</summary>
+        public void ConnectTo(object item, bool eventsEnabled)
+        {
+            RemoveConnection();
+            ItemObj = item;
+            events = eventsEnabled ? item as ItemEvents_10_Event : null;
+            if (events == null)
+                return;
+            events.Close += OnClose;
+            events.AttachmentAdd += ProcessAttachmentAdd;
+            events.Forward += OnForward;
+        }
+
+        public void RemoveConnection()
+        {
+            if (events != null)
+            {
+                events.Close -= OnClose;
+                events.AttachmentAdd -= ProcessAttachmentAdd;
+                events.Forward -= OnForward;
+            }
+            events = null;
+            ItemObj = null;
+        }
+
+        public void Dispose()
+        {
+            RemoveConnection();
+        }
+
+        public virtual void ProcessClose(ADXCancelEventArgs e)
+        {
+        }
+
+        public virtual void ProcessAttachmentAdd(object attachment)
+        {
+        }
+
+        public virtual void ProcessForward(object forward, ADXCancelEventArgs e)
+        {
+        }
+
+        private void OnClose(ref bool cancel)
+        {
+            ADXCancelEventArgs e = new ADXCancelEventArgs { Cancel = cancel };
+            ProcessClose(e);
+            cancel = e.Cancel;
+        }
+
+        private void OnForward(object forward, ref bool cancel)
+        {
+            ADXCancelEventArgs e = new ADXCancelEventArgs { Cancel = cancel };
+            ProcessForward(forward, e);
+            cancel = e.Cancel;
         }
     }
 }

@@ -21,12 +21,14 @@
 //                                                    Items.ItemAdd and Application.NewMailEx; the
 //                                                    headers also form its transport header block
 //   MailItemClass.Display() / Send() / Close(..)     open a compose window, send, close it
+//   MailItemClass.Forward()                          makes the forward of a mail (raising Forward)
 //   InspectorClass.Activate()                        raises the inspector's Activate event
 //   ApplicationClass.DoQuit()                        raises Application.Quit
 // Events a host or add-in framework can subscribe: Application.ItemSend / NewMailEx / Quit (shared
 // by all Application objects), Inspectors.NewInspector, Inspector Activate / Close
-// (InspectorEvents_10_Event), Items.ItemAdd. MailItem Reply / ReplyAll / Forward (ItemEvents_10_Event)
-// take handlers but are never raised: nothing here replies or forwards.
+// (InspectorEvents_10_Event), Items.ItemAdd, MailItem Close / AttachmentAdd / Forward
+// (ItemEvents_10_Event; Close and Forward can be cancelled). MailItem Reply / ReplyAll take
+// handlers but are never raised: nothing here replies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,6 +74,8 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void InspectorEvents_10_ActivateEventHandler();
     public delegate void InspectorEvents_10_CloseEventHandler();
     public delegate void ItemsEvents_ItemAddEventHandler(object Item);
+    public delegate void ItemEvents_10_CloseEventHandler(ref bool Cancel);
+    public delegate void ItemEvents_10_AttachmentAddEventHandler(Attachment Attachment);
 
     public interface _Application
     {
@@ -194,6 +198,8 @@ namespace Microsoft.Office.Interop.Outlook
         event ItemEvents_10_ReplyEventHandler Reply;
         event ItemEvents_10_ReplyAllEventHandler ReplyAll;
         event ItemEvents_10_ForwardEventHandler Forward;
+        event ItemEvents_10_CloseEventHandler Close;
+        event ItemEvents_10_AttachmentAddEventHandler AttachmentAdd;
     }
 
     [ComImport, Guid("00063034-0000-0000-C000-000000000046")]
@@ -616,11 +622,14 @@ namespace Microsoft.Office.Interop.Outlook
         private string htmlBody;
         private string body;
         private AccountClass sendUsingAccount;
+        private ItemEvents_10_ForwardEventHandler forward;
+        private ItemEvents_10_CloseEventHandler close;
+        private bool closing;
 
         public MailItemClass()
         {
             Recipients = new RecipientsClass(this);
-            Attachments = new AttachmentsClass();
+            Attachments = new AttachmentsClass(this);
             UserProperties = new UserPropertiesClass();
             PropertyAccessor = new PropertyAccessorClass(Fields);
             BodyFormat = OlBodyFormat.olFormatHTML;
@@ -628,7 +637,10 @@ namespace Microsoft.Office.Interop.Outlook
 
         event ItemEvents_10_ReplyEventHandler ItemEvents_10_Event.Reply { add { } remove { } }
         event ItemEvents_10_ReplyAllEventHandler ItemEvents_10_Event.ReplyAll { add { } remove { } }
-        event ItemEvents_10_ForwardEventHandler ItemEvents_10_Event.Forward { add { } remove { } }
+        event ItemEvents_10_ForwardEventHandler ItemEvents_10_Event.Forward { add { forward += value; } remove { forward -= value; } }
+        event ItemEvents_10_CloseEventHandler ItemEvents_10_Event.Close { add { close += value; } remove { close -= value; } }
+        event ItemEvents_10_AttachmentAddEventHandler ItemEvents_10_Event.AttachmentAdd { add { AttachmentAdded += value; } remove { AttachmentAdded -= value; } }
+        internal ItemEvents_10_AttachmentAddEventHandler AttachmentAdded;
 
         public string EntryID { get; private set; }
         public string Subject { get; set; }
@@ -746,11 +758,32 @@ namespace Microsoft.Office.Interop.Outlook
             ApplicationClass.SharedInspectors.Open(this);
         }
 
+        // Raises Close (not again while its handlers run); a handler that cancels keeps the item open.
         public void Close(OlInspectorClose SaveMode)
         {
+            bool cancel = false;
+            if (!closing)
+            {
+                closing = true;
+                try { close?.Invoke(ref cancel); }
+                finally { closing = false; }
+            }
+            if (cancel)
+                return;
             if (SaveMode == OlInspectorClose.olSave)
                 Save();
             ApplicationClass.SharedInspectors.CloseFor(this);
+        }
+
+        // A new mail with this one's subject, text and attachments; null when a Forward handler cancels.
+        public MailItem Forward()
+        {
+            MailItemClass response = new MailItemClass { Subject = "FW: " + Subject, Body = Body };
+            foreach (AttachmentClass attachment in ((AttachmentsClass)Attachments).List)
+                ((AttachmentsClass)response.Attachments).List.Add(new AttachmentClass((AttachmentsClass)response.Attachments, attachment.FileName, attachment.Content));
+            bool cancel = false;
+            forward?.Invoke(response, ref cancel);
+            return cancel ? null : response;
         }
 
         public void Delete()
@@ -879,6 +912,13 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class AttachmentsClass : Attachments
     {
+        private readonly MailItemClass mail;
+
+        internal AttachmentsClass(MailItemClass mail)
+        {
+            this.mail = mail;
+        }
+
         internal List<AttachmentClass> List { get; } = new List<AttachmentClass>();
         public int Count { get { return List.Count; } }
         public Attachment this[object Index] { get { return Ids.At(List, Index, a => a.FileName); } }
@@ -891,6 +931,7 @@ namespace Microsoft.Office.Interop.Outlook
             if (DisplayName is string name)
                 attachment.DisplayName = name;
             List.Add(attachment);
+            mail.AttachmentAdded?.Invoke(attachment);
             return attachment;
         }
 

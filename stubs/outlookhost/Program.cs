@@ -13,6 +13,9 @@
 //                         by its IdMso; a menu is opened); else the entry of that Id or caption
 //                         of a dynamic menu (the classification menu), opening the menu first
 //   send                  sends the mail of the active compose window
+//   attach <file>         adds the file to the mail of the active compose window
+//   forward               forwards the mail of the active compose window and shows the forward
+//   close                 closes the active compose window (the add-in may keep it open)
 //   deliver <file.eml>    delivers the mail in the file (e.g. from the server stand-in's outbox)
 //                         to the Inbox of its To address
 //   quit                  raises Outlook's Quit and ends (so does the end of the input)
@@ -170,9 +173,18 @@ namespace outlookhost
                     Click(rest);
                     break;
                 case "send":
+                case "attach":
+                case "forward":
+                case "close":
                     InspectorClass inspector = (InspectorClass)outlook.ActiveInspector();
                     if (inspector == null)
                         Console.WriteLine("no compose window is open");
+                    else if (words[0] == "attach")
+                        inspector.Item.Attachments.Add(rest);
+                    else if (words[0] == "forward")
+                        inspector.Item.Forward()?.Display();
+                    else if (words[0] == "close")
+                        inspector.Item.Close(OlInspectorClose.olPromptForSave);
                     else
                     {
                         inspector.Item.Send();
@@ -183,7 +195,7 @@ namespace outlookhost
                     Deliver(rest);
                     break;
                 default:
-                    Console.WriteLine("commands: list, new [<address>...], props <value>, click <name>, send, deliver <file.eml>, quit");
+                    Console.WriteLine("commands: list, new [<address>...], props <value>, click <name>, send, attach <file>, forward, close, deliver <file.eml>, quit");
                     break;
             }
         }
