@@ -7,7 +7,6 @@ namespace IWshRuntimeLibrary
 {
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         int WindowStyle { get; set; }
         string Description { get; set; }
@@ -25,12 +24,13 @@ namespace IWshRuntimeLibrary
 
     internal class WshShortcut : IWshShortcut
     {
+        private readonly string fullName;
+
         internal WshShortcut(string fullName)
         {
-            FullName = fullName;
+            this.fullName = fullName;
         }
 
-        public string FullName { get; private set; }
         public string TargetPath { get; set; }
         public int WindowStyle { get; set; }
         public string Description { get; set; }
@@ -38,10 +38,10 @@ namespace IWshRuntimeLibrary
 
         public void Save()
         {
-            string folder = Path.GetDirectoryName(FullName);
+            string folder = Path.GetDirectoryName(fullName);
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
-            File.WriteAllLines(FullName, new[]
+            File.WriteAllLines(fullName, new[]
             {
                 "TargetPath=" + TargetPath,
                 "WindowStyle=" + WindowStyle,

@@ -86,19 +86,11 @@ namespace Microsoft.Office.Interop.Outlook
         object CreateItem(OlItemType ItemType);
         Inspector ActiveInspector();
         Explorer ActiveExplorer();
-        Inspectors Inspectors { get; }
         Microsoft.Office.Core.LanguageSettings LanguageSettings { get; }
     }
 
-    public interface ApplicationEvents_11_Event
-    {
-        event ApplicationEvents_11_ItemSendEventHandler ItemSend;
-        event ApplicationEvents_11_NewMailExEventHandler NewMailEx;
-        event ApplicationEvents_11_QuitEventHandler Quit;
-    }
-
     [ComImport, Guid("00063001-0000-0000-C000-000000000046"), CoClass(typeof(ApplicationClass))]
-    public interface Application : _Application, ApplicationEvents_11_Event { }
+    public interface Application : _Application { }
 
     [ComImport, Guid("00063002-0000-0000-C000-000000000046")]
     public interface NameSpace
@@ -125,7 +117,6 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Store
     {
         string DisplayName { get; }
-        string StoreID { get; }
         MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
     }
 
@@ -133,8 +124,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Folders : IEnumerable
     {
-        int Count { get; }
-        MAPIFolder this[object Index] { get; }
     }
 
     public interface ItemsEvents_Event
@@ -144,8 +133,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Items : IEnumerable, ItemsEvents_Event
     {
-        int Count { get; }
-        object this[object Index] { get; }
     }
 
     public interface _Accounts : IEnumerable
@@ -158,7 +145,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface _Account
     {
-        string DisplayName { get; }
         string SmtpAddress { get; }
         Recipient CurrentUser { get; }
         Store DeliveryStore { get; }
@@ -225,7 +211,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface AddressEntries : IEnumerable
     {
-        int Count { get; }
     }
 
     public interface ExchangeUser
@@ -239,7 +224,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("0006303D-0000-0000-C000-000000000046")]
     public interface UserProperties : IEnumerable
     {
-        int Count { get; }
         UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat);
         UserProperty Find(string Name, object Custom = null);
     }
@@ -247,7 +231,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("00063042-0000-0000-C000-000000000046")]
     public interface UserProperty
     {
-        string Name { get; }
         object Value { get; set; }
         void Delete();
     }
@@ -260,7 +243,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Categories : IEnumerable
     {
-        int Count { get; }
         Category this[object Index] { get; }
         Category Add(string Name, object Color = null, object ShortcutKey = null);
         void Remove(object Index);
@@ -585,10 +567,6 @@ namespace Microsoft.Office.Interop.Outlook
             ItemAdd?.Invoke(item);
         }
 
-        int Folders.Count { get { return Children.Count; } }
-        MAPIFolder Folders.this[object Index] { get { return Ids.At(Children, Index, f => f.Name); } }
-        int Items.Count { get { return Contents.Count; } }
-        object Items.this[object Index] { get { return Ids.At(Contents, Index); } }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
@@ -746,7 +724,7 @@ namespace Microsoft.Office.Interop.Outlook
                 text.AppendLine("Recipient: " + (recipient.Address ?? recipient.Name));
             foreach (Attachment attachment in Attachments)
                 text.AppendLine("Attachment: " + attachment.FileName);
-            foreach (UserProperty property in UserProperties)
+            foreach (UserPropertyClass property in UserProperties)
                 text.AppendLine("UserProperty " + property.Name + ": " + property.Value);
             Console.Write(text);
             string folder = Environment.GetEnvironmentVariable("OUTLOOK_STANDIN_DISPLAY_DIR");
@@ -992,8 +970,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         internal List<UserPropertyClass> List { get; } = new List<UserPropertyClass>();
 
-        public int Count { get { return List.Count; } }
-
         public UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat)
         {
             UserPropertyClass property = List.Find(p => p.Name == Name);
@@ -1069,7 +1045,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly List<CategoryClass> list = new List<CategoryClass>();
 
-        public int Count { get { return list.Count; } }
         public Category this[object Index] { get { return Index is string ? Ids.At(list, Index, c => c.Name) : Ids.At(list, Index); } }
 
         public Category Add(string Name, object Color = null, object ShortcutKey = null)

@@ -38,14 +38,10 @@ namespace Redemption
 
     public interface RDORecipients : IRDORecipients { }
 
-    public interface RDOUserProperties : IRDOUserProperties
-    {
-        RDOUserProperty Find(string Name);
-    }
+    public interface RDOUserProperties : IRDOUserProperties { }
 
     public interface RDOUserProperty
     {
-        string Name { get; }
         object Value { get; set; }
     }
 
@@ -53,17 +49,13 @@ namespace Redemption
 
     public interface RDOAddressEntry
     {
-        string Name { get; }
         string SMTPAddress { get; }
         string FirstName { get; }
         string LastName { get; }
         string BusinessTelephoneNumber { get; }
     }
 
-    public interface RDOAccounts : IEnumerable
-    {
-        int Count { get; }
-    }
+    public interface RDOAccounts : IEnumerable { }
 
     public interface RDOAccount
     {
@@ -75,13 +67,11 @@ namespace Redemption
 
     public interface RDOStores : IEnumerable
     {
-        int Count { get; }
         RDOStore DefaultStore { get; }
     }
 
     public interface RDOStore
     {
-        string Name { get; }
         string EntryID { get; }
         RDOFolder GetDefaultFolder(rdoDefaultFolders FolderType);
     }
@@ -94,8 +84,6 @@ namespace Redemption
 
     public interface RDOFolder
     {
-        string Name { get; }
-        string EntryID { get; }
         RDOItems Items { get; }
     }
 
@@ -109,7 +97,6 @@ namespace Redemption
 
     public interface RDORecipient
     {
-        string Name { get; }
         string SMTPAddress { get; }
         int Type { get; set; }
     }
@@ -250,7 +237,6 @@ namespace Redemption
             this.session = session;
         }
 
-        public int Count { get { return session.StoreList.Count; } }
         public RDOStore DefaultStore { get { return new RDOStoreClass(session.DefaultStore); } }
 
         public IEnumerator GetEnumerator()
@@ -267,7 +253,6 @@ namespace Redemption
         }
 
         internal StoreClass Store { get; private set; }
-        public string Name { get { return Store.DisplayName; } }
         public string EntryID { get { return Store.StoreID; } }
 
         public RDOFolder GetDefaultFolder(rdoDefaultFolders FolderType)
@@ -292,8 +277,6 @@ namespace Redemption
             this.session = session;
         }
 
-        public int Count { get { return session.AccountList.Count; } }
-
         public IEnumerator GetEnumerator()
         {
             return session.AccountList.Select(a => new RDOAccountClass(a)).ToList().GetEnumerator();
@@ -316,18 +299,20 @@ namespace Redemption
 
     public class RDOAddressEntryClass : RDOAddressEntry
     {
+        private readonly string name;
+
         internal RDOAddressEntryClass(string name, string smtpAddress)
         {
-            Name = name;
+            this.name = (name ?? "").Trim();
             SMTPAddress = smtpAddress;
         }
 
-        public string Name { get; private set; }
         public string SMTPAddress { get; private set; }
-        // A plain SMTP entry carries no directory details.
-        public string FirstName { get { return ""; } }
-        public string LastName { get { return ""; } }
-        public string BusinessTelephoneNumber { get { return ""; } }
+        // The names come from the entry's display name ("First Last"); a plain SMTP entry carries no
+        // telephone number.
+        public string FirstName { get { return name.Split(' ')[0]; } }
+        public string LastName { get { return name.Contains(" ") ? name.Substring(name.IndexOf(' ') + 1).Trim() : ""; } }
+        public string BusinessTelephoneNumber { get { return null; } }
     }
 
     public class RDOFolderClass : RDOFolder, RDOItems
@@ -341,8 +326,6 @@ namespace Redemption
         }
 
         internal FolderClass Folder { get; private set; }
-        public string Name { get { return Folder.Name; } }
-        public string EntryID { get { return Folder.EntryID; } }
         public RDOItems Items { get { return this; } }
         public int Count { get { return Folder.Contents.Count; } }
 
@@ -531,7 +514,7 @@ namespace Redemption
                 lines.Add(Line("Recipient", recipient.Name, recipient.Address ?? "", recipient.Type.ToString()));
             foreach (AttachmentClass attachment in Mail.Attachments)
                 lines.Add(Line("Attachment", attachment.FileName, Convert.ToBase64String(attachment.Content), ((int)attachment.Type).ToString(), (attachment.Field(RDOAttachmentClass.ContentIdTag) as string) ?? ""));
-            foreach (UserProperty property in Mail.UserProperties)
+            foreach (UserPropertyClass property in Mail.UserProperties)
                 lines.Add(Line("UserProperty", property.Name, property.Value?.GetType().FullName ?? "", Convert.ToString(property.Value, System.Globalization.CultureInfo.InvariantCulture)));
             foreach (KeyValuePair<string, object> field in Mail.Fields)
                 lines.Add(Line("Field", field.Key, field.Value?.GetType().FullName ?? "", Convert.ToString(field.Value, System.Globalization.CultureInfo.InvariantCulture)));
@@ -638,7 +621,6 @@ namespace Redemption
         }
 
         internal RecipientClass Recipient { get; private set; }
-        public string Name { get { return Recipient.Name; } }
         public int Type { get { return Recipient.Type; } set { Recipient.Type = value; } }
 
         public string SMTPAddress
@@ -717,12 +699,6 @@ namespace Redemption
             return new RDOUserPropertyClass(properties.Add(Name, (OlUserPropertyType)(int)Type, AddToFolderFields, DisplayFormat));
         }
 
-        public RDOUserProperty Find(string Name)
-        {
-            UserProperty property = properties.Find(Name);
-            return property == null ? null : new RDOUserPropertyClass(property);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return properties.List.Select(p => new RDOUserPropertyClass(p)).ToList().GetEnumerator();
@@ -738,7 +714,6 @@ namespace Redemption
             this.property = property;
         }
 
-        public string Name { get { return property.Name; } }
         public object Value { get { return property.Value; } set { property.Value = value; } }
     }
 }

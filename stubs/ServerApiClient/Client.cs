@@ -55,31 +55,10 @@ namespace Cryptshare.API
     {
         string ServerUrl { get; }
         string ClientId { get; }
-        LicenseInfo RequestLicenseInfo();
-        ServerData RequestServerData();
-        bool CheckCompatibility(string requiredVersion);
-        IDictionary<string, AddonOption> RequestClientSettings();
-        ICollection<LanguagePack> RequestLanguagePacks();
-        byte[] RequestLanguagePackFile(string fileName, CultureInfo language);
         TermsOfUse RequestTermsOfUse();
         IDictionary<ICollection<string>, string> RequestEmailTemplate(string templateName, IDictionary<ICollection<string>, ICollection<TemplateReplacement>> replacements, CultureInfo culture, EmailFormat format);
         CheckVerificationResult CheckVerification();
-        void RequestSenderVerification();
-        void ConfirmSenderVerification(string verificationCode);
-        IDictionary<string, QuickConnectionState> RequestQuickConnectionStates(List<string> emailAddresses);
-        void EnableVerificationForQuick();
-        string GenerateQuickActivationCode();
-        void ApplyQuickActivationCode(string code);
-        void ResetQuickState();
         RecipientQuickState RequestRecipientQuickState(string transferId);
-        Policy RequestPolicy(string[] recipients);
-        PasswordPolicy RequestPasswordPolicy();
-        string RequestGeneratedPassword(int length);
-        PasswordCheckResult CheckPassword(string password);
-        void BeginTransfer(Transfer transfer, UploadProgressChangedHandler onProgress, UploadCompleteHandler onComplete, UploadInterruptedHandler onInterrupted, UploadCancelledHandler onCancelled, int processingPollInterval, UploadFilesFinishedHandler onFilesFinished);
-        void CancelTransfer();
-        void UpdateTransferError(string trackingId, TransferError error);
-        void RevokeTransfer(string trackingId, bool notifyRecipients, bool notifySender, string reason);
         Task<LoggingSettings> GetLoggingSettingsAsync();
         Task UploadLogsAsync(ICollection<LogEntry> entries);
     }
