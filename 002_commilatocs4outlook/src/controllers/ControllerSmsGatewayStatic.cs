@@ -31,11 +31,11 @@ namespace com.milato.cs4outlook.controllers
             return SendSms(transferInfo, accountSettings, PersistentDataModelUserSettings.Instance.SmsGatewaySettings);
         }
 
-        /// <summary>Sends every message; the list holds one entry per message the gateway did not take.</summary>
+        /// <summary>Sends the messages of the selected recipients; the list holds one entry per message the gateway did not take.</summary>
         internal static List<SmsErrorResultObj> SendSms(TransferUploadInfoObj transferInfo, AccountSettingsObj accountSettings, SmsGatewaySettings settings)
         {
             List<SmsErrorResultObj> errors = new List<SmsErrorResultObj>();
-            foreach (var recipient in transferInfo.RecipientListAddressBookEntries)
+            foreach (var recipient in transferInfo.RecipientListAddressBookEntries.Where(x => x.IsSelected))
             {
                 foreach (SmsGatewayMessageObj message in BuildMessages(transferInfo, accountSettings, recipient))
                 {

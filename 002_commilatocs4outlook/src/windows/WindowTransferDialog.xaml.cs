@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using com.milato.cs4outlook.controllers;
 using com.milato.cs4outlook.controllers.transferdialog;
+using com.milato.cs4outlook.custom.helpers;
 using com.milato.cs4outlook.custom.main;
 using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.main;
@@ -78,6 +79,8 @@ namespace com.milato.cs4outlook.windows
             }
             cpBar.Visibility = Visibility.Collapsed;
             if (!IsVisible) return;
+            if (transferSettings.IsClassificationEnabled())
+                ControllerEmailClassificationStatic.RecorrectDynamicModelTransferDialogByClassificationSetting(DynamicDataModelTransferDialog.PolicyRuleDto, transferSettings.TransferClassification);
 
             bool declined = DynamicDataModelTransferDialog.DeclinedRecipientList.Count > 0;
             bool oversize = DynamicDataModelTransferDialog.AllowedTransferSize > 0

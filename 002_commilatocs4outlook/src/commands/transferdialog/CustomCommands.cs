@@ -154,10 +154,10 @@ namespace com.milato.cs4outlook.commands.transferdialog
             if (_winTransDia == null)
                 return;
 
-            // The number selection list is read from the DataContext. If that is not a List of
+            // The number selection list is read from the DataContext. If that is not a list of
             // RecipientAddressBookEntryWrapperObj, the method returns and CanExecute stays at its
             // default of false.
-            var tmp = _winTransDia.ControllerNavigationTransferDialog.ViewNumberSelection.ItemsControlDownload.DataContext as List<RecipientAddressBookEntryWrapperObj>;
+            var tmp = _winTransDia.ControllerNavigationTransferDialog.ViewNumberSelection.ItemsControlDownload.DataContext as IList<RecipientAddressBookEntryWrapperObj>;
 
             if (tmp == null)
                 return;

@@ -59,7 +59,7 @@ namespace com.milato.cs4outlook.controllers.transferdialog
                 var numberSelection = UIHelper.FindVisualParent<ViewNumberSelection>(item);
                 if (numberSelection == null) return;
                 
-                var DataContent = numberSelection.DataContext as List<RecipientAddressBookEntryWrapperObj>;
+                var DataContent = numberSelection.DataContext as IList<RecipientAddressBookEntryWrapperObj>;
 
                 // Checked only when every entry is selected; with an empty list All returns true,
                 // so the box becomes checked.
@@ -72,7 +72,7 @@ namespace com.milato.cs4outlook.controllers.transferdialog
                 var SenderNumberSelection = sender as ViewNumberSelection;
                 if (SenderNumberSelection != null)
                 {
-                    var DataContent = SenderNumberSelection.DataContext as List<RecipientAddressBookEntryWrapperObj>;
+                    var DataContent = SenderNumberSelection.DataContext as IList<RecipientAddressBookEntryWrapperObj>;
                     if (DataContent != null)
                     {
                         foreach (RecipientAddressBookEntryWrapperObj aRecipient in DataContent)
