@@ -31,7 +31,8 @@ namespace com.milato.cs4outlook.styles.transferdialog
 
 		/// <summary>
 		/// Handles both Selected and Unselected. With Ctrl or Shift held, the selection stays. A
-		/// plain click clears the item's selection before the command runs.
+		/// plain click clears the item's selection before the command runs; the Unselected that
+		/// this raises runs no command.
 		/// </summary>
 		private void ListViewItem_Selected( object sender, RoutedEventArgs e )
 		{
@@ -39,7 +40,7 @@ namespace com.milato.cs4outlook.styles.transferdialog
 			{
 				CustomCommands.ExecuteListBoxItemSelectCommand( sender, null );
 			}
-			else
+			else if ( ( sender as ListBoxItem ).IsSelected )
 			{
 				( sender as ListBoxItem ).IsSelected = false;
 				CustomCommands.ExecuteListBoxItemSelectCommand( sender, null );
