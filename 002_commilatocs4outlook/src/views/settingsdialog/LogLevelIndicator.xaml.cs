@@ -12,7 +12,7 @@ namespace com.milato.cs4outlook.views.settingsdialog
     /// <summary>
     /// Interaction logic for LogLevelIndicator.xaml
     /// </summary>
-    public partial class LogLevelIndicator : UserControl
+    public partial class LogLevelIndicator : UserControl, INotifyPropertyChanged
     {
         /// <summary>
         /// Read once when the control is built; it may be null, and then the badge is never filled.
