@@ -115,9 +115,7 @@ namespace com.milato.cs4outlook.views.transferdialog
                         if (sLangCheck)
                         {
                             PersistentDataModelUserSettings.Instance.LastTransferSettings.RecipientLang = sLang;
-                            // The combo box gets the converted preset, which can differ in case
-                            // from the matching pack name stored above.
-                            cbRecipientLanguage.SelectedItem = sPresetLanguage;
+                            cbRecipientLanguage.SelectedItem = sLang;
                             break;
                         }
                     }
@@ -130,9 +128,9 @@ namespace com.milato.cs4outlook.views.transferdialog
                 cbRecipientLanguage.SelectedItem = PersistentDataModelUserSettings.Instance.LastTransferSettings.RecipientLang;
             }
 
-            // Still null when there was no account, no packs or no match, so the first list entry
-            // is used as the fallback.
-            if(PersistentDataModelUserSettings.Instance.LastTransferSettings.RecipientLang == null)
+            // Nothing is selected when there was no account, no packs or no match (also for a
+            // stored language this server has no pack for), so the first list entry is used.
+            if(cbRecipientLanguage.SelectedItem == null)
                 cbRecipientLanguage.SelectedIndex = 0;
 
             // Process filter and rule dto of context of transfer dialog window
