@@ -999,6 +999,9 @@ namespace com.milato.cs4outlook
                 // Init Translation
                 DynamicDataModelTransferManagerList.Instance.AvailableAccounts.Insert(0,
                     Tomers.WPF.Localization.LanguageDictionary.Current.Translate<string>("ShowAllTransfersLabel", "Text"));
+                // the user's accounts follow the "show all" entry, for the transfer manager's account filter
+                foreach (var account in PersistentDataModelUserSettings.Instance.UserAccounts)
+                    DynamicDataModelTransferManagerList.Instance.AvailableAccounts.Add(account.EMailAddress);
             }
             catch (Exception exc)
             {

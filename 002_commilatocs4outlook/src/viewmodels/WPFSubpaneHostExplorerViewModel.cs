@@ -79,7 +79,7 @@ namespace com.milato.cs4outlook.viewmodels
                     ShowUploadButtonChecked = false;
                 }
 
-                OnPropertyChanged("ShowDownloadManagerView");
+                OnPropertyChanged("ShowDownloadButtonChecked");
             }
         }
 
@@ -112,10 +112,10 @@ namespace com.milato.cs4outlook.viewmodels
                 if (value == Visibility.Visible) {
                     ShowUploadManagerView = Visibility.Collapsed;
                     ShowDownloadButtonChecked = true;
-                    // The choice is stored as 1 for downloads so the last view can be restored
-                    // later.
+                    // The choice is stored as 0 for downloads, the page number ShowTransManager
+                    // takes, so the last view can be restored later.
                     if (PersistentDataModelUserSettings.Instance != null) {
-                        PersistentDataModelUserSettings.Instance.LastTransferManagerView = 1; // 1 == show the download view
+                        PersistentDataModelUserSettings.Instance.LastTransferManagerView = 0; // 0 == show the download view
                     }
                 }
                 _showDownloadManagerView = value;
@@ -129,12 +129,12 @@ namespace com.milato.cs4outlook.viewmodels
         public Visibility ShowUploadManagerView {
             get => _showUploadManagerView;
             set {
-                // This mirrors the download view and stores 0 for uploads.
+                // This mirrors the download view and stores 1 for uploads.
                 if (value == Visibility.Visible) {
                     ShowDownloadManagerView = Visibility.Collapsed;
                     ShowUploadButtonChecked = true;
                     if (PersistentDataModelUserSettings.Instance != null) {
-                        PersistentDataModelUserSettings.Instance.LastTransferManagerView = 0; // 0 == show the upload view
+                        PersistentDataModelUserSettings.Instance.LastTransferManagerView = 1; // 1 == show the upload view
                     }
                 }
                 _showUploadManagerView = value;
@@ -296,9 +296,9 @@ namespace com.milato.cs4outlook.viewmodels
 
                 ShowCircularProgressBarOnDownloadView = Visibility.Collapsed;
 
-                // 1 selects the download view and any other value the upload view. These are the
+                // 0 selects the download view and any other value the upload view. These are the
                 // same numbers the view setters store in LastTransferManagerView.
-                if (viewState == 1) 
+                if (viewState == 0) 
                 {
                     ShowDownloadManagerView = Visibility.Visible;
                 } else {
