@@ -12,17 +12,19 @@ using com.milato.cs4outlook.custom.helpers;
 using com.milato.cs4outlook.custom.main;
 using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.main;
+using com.milato.cs4outlook.models.settingsdialog.dataobjects;
 using com.milato.cs4outlook.viewmodels;
 using com.milato.cs4outlook.views.transfermanager;
 using NLog;
+using Redemption;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace com.milato.cs4outlook.controllers
 {
     /// <summary>
     /// The receiving side: recognises notification mails of transfers (by the cs-* headers the
-    /// sender's add-in writes), lists them in the download manager and downloads their files
-    /// from the download link into the chosen folder.
+    /// sender's add-in writes), lists them in the download manager, downloads their files
+    /// from the download link into the chosen folder and imports them as the download settings say.
     /// </summary>
     public static class ControllerDownloadManagerStatic
     {
@@ -114,16 +116,19 @@ namespace com.milato.cs4outlook.controllers
             }
         }
 
-        /// <summary>Shows the downloaded files (Files) or the import choices (Import) of a transfer.</summary>
+        /// <summary>
+        /// Shows the downloaded files (Files) or what was imported (Import): the mail imported from
+        /// the transfer, else the notification mail.
+        /// </summary>
         public static void ShowImportAndDownloadData(TransferDownloadInfoObj transferDownloadInfoObj, ContentShowType contentShowType)
         {
             if (contentShowType == ContentShowType.Files && transferDownloadInfoObj.DownloadFolder != null)
                 System.Diagnostics.Process.Start(transferDownloadInfoObj.DownloadFolder);
             else
-                EmailDataHelper.ShowEmailByEntryID(transferDownloadInfoObj.ReceivedMessageEntryID);
+                EmailDataHelper.ShowEmailByEntryID(transferDownloadInfoObj.ImportedMessageEntryID ?? transferDownloadInfoObj.ReceivedMessageEntryID);
         }
 
-        /// <summary>The user accepted the download settings: the download starts.</summary>
+        /// <summary>The user accepted the download settings: the download starts, then the import they set.</summary>
         public static void ImportSettingsCallback(custom.DownloadProgressItem downloadProgressItem)
         {
             downloadProgressItem.downloadImportSetting.Visibility = Visibility.Collapsed;
@@ -208,6 +213,54 @@ namespace com.milato.cs4outlook.controllers
                 DynamicDataModelTransferManagerList.Instance.ListOfDownloadWebClients.Remove(transfer.ReceivedMessageEntryID);
                 ControllerSystemIOStatic.SaveTransferHistory();
             }
+        }
+
+        /// <summary>
+        /// Does with downloaded files what the download settings of their kind say (encrypted
+        /// message only, files only, or both): the encrypted message (.eml) is imported as a mail
+        /// into the notification mail's folder, under the decryption category, its subject between
+        /// the decryption prefix and suffix; the other files are added to that mail or, with no
+        /// message in the transfer, to the notification mail; the files not to be kept are removed
+        /// from the folder (and the list); the notification mail is deleted when asked. Returns the
+        /// EntryID of the imported mail (null when none was imported).
+        /// </summary>
+        internal static string ImportDownloadedFiles(string notificationEntryId, List<string> downloadedFiles)
+        {
+            DownloadSettings settings = Settings.DownloadSettings;
+            string eml = downloadedFiles.FirstOrDefault(x => ConfidentialMessageHelper.IsConfidentialMessage(Path.GetFileName(x)));
+            List<string> files = downloadedFiles.Where(x => x != eml).ToList();
+            bool both = eml != null && files.Count > 0;
+            bool importEml = eml != null && (both ? settings.EmlAndFileDownloadSettings.ImportEmlAfterDownload : settings.EmlDownloadSettings.ImportEmlAfterDownload);
+            bool keepEml = both ? settings.EmlAndFileDownloadSettings.SaveDataAfterDownload : settings.EmlDownloadSettings.SaveEmlAfterDownload;
+            bool keepFiles = eml != null ? settings.EmlAndFileDownloadSettings.SaveDataAfterDownload : settings.FileDownloadSettings.SaveDataAfterDownload;
+            bool addFiles = eml != null ? importEml && settings.EmlAndFileDownloadSettings.ImportDataToEmlAfterDownload : settings.FileDownloadSettings.ImportDataAfterDownload;
+            bool deleteNotification = both ? settings.EmlAndFileDownloadSettings.DeleteNotificationMailAfterDownload
+                : eml != null ? settings.EmlDownloadSettings.DeleteNotificationMailAfterDownload : settings.FileDownloadSettings.DeleteNotificationMailAfterDownload;
+
+            RDOSession session = RedemptionHelper.GetRDOSession();
+            RDOMail target = session.GetMessageFromID(notificationEntryId);
+            if (importEml)
+            {
+                var notification = (Outlook.MailItem)AddinModule.CurrentInstance.OutlookApp.Session.GetItemFromID(notificationEntryId);
+                target = ((RDOFolder)session.GetRDOObjectFromOutlookObject(notification.Parent)).Items.Add("IPM.Note");
+                target.Import(eml, rdoSaveAsType.olRFC822);
+                target.Subject = Settings.MailDecryptionCategorySubjectPrefix + target.Subject + Settings.MailDecryptionCategorySubjectSuffix;
+                target.Save();
+            }
+            if (addFiles && files.Count > 0)
+                RedemptionHelper.AddEmailAttachments(target, files);
+            // SetCategory takes the colour one below the category colour the setting holds
+            if (importEml)
+                RedemptionHelper.SetCategory(Settings.MailDecryptionCategoryName, Settings.MailDecryptionCategoryColor.Value - 1, target);
+            foreach (string file in downloadedFiles.Where(x => !(x == eml ? keepEml : keepFiles)).ToList())
+            {
+                File.Delete(file);
+                downloadedFiles.Remove(file);
+            }
+            if (deleteNotification)
+                RedemptionHelper.DeleteMailItem(notificationEntryId);
+            log.Info("Downloaded files of notification mail {0} imported as set.", notificationEntryId);
+            return importEml ? target.EntryID : null;
         }
 
         private static void SearchFolder(Outlook.MAPIFolder folder, DateTime since)

@@ -36,6 +36,9 @@ namespace com.milato.cs4outlook.models
         public string DownloadFolder { get; set; }
         public List<string> DownloadedFiles { get; set; } = new List<string>();
 
+        /// <summary>EntryID of the mail imported from the transfer's encrypted message.</summary>
+        public string ImportedMessageEntryID { get; set; }
+
         public string FilterAddress { get { return RecipientSmtpAddress ?? ""; } }
 
         public bool DataDownloaded { get { return _dataDownloaded; } set { Set(ref _dataDownloaded, value); } }

@@ -15,7 +15,8 @@ namespace com.milato.cs4outlook.viewmodels
 {
     /// <summary>
     /// One received transfer of the download manager: starts its download once a folder is
-    /// chosen, asks for the password when the server wants one, and takes it off the list.
+    /// chosen (or one is set in the download settings), asks for the password when the server
+    /// wants one, imports what was downloaded, and takes it off the list.
     /// </summary>
     internal class DownloadProgressItemViewModel : INotifyPropertyChanged, IProgressItemViewModel
     {
@@ -71,7 +72,7 @@ namespace com.milato.cs4outlook.viewmodels
                 log.Info("Transfer {0} has expired.", TransferDownloadInfoObj.TrackingId);
                 return;
             }
-            string folder = PersistentDataModelUserSettings.Instance.LastTransferSettings?.DownloadTargertDirectory;
+            string folder = PersistentDataModelUserSettings.Instance.LastTransferSettings?.DownloadTargertDirectory ?? PersistentDataModelUserSettings.Instance.DownloadSettings.FolderLocation;
             if (string.IsNullOrEmpty(folder))
             {
                 _view.downloadImportSetting.Visibility = Visibility.Visible;
@@ -84,6 +85,8 @@ namespace com.milato.cs4outlook.viewmodels
                 try
                 {
                     ControllerDownloadManagerStatic.DownloadTransfer(TransferDownloadInfoObj, Password, folder, client);
+                    Dispatch(() => TransferDownloadInfoObj.ImportedMessageEntryID = ControllerDownloadManagerStatic.ImportDownloadedFiles(TransferDownloadInfoObj.ReceivedMessageEntryID, TransferDownloadInfoObj.DownloadedFiles));
+                    ControllerSystemIOStatic.SaveTransferHistory();
                 }
                 catch (WebException e) when ((e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Forbidden)
                 {
