@@ -137,6 +137,10 @@ namespace tests
                 c["ClientSettings"]["automaticVerificationTimespan"]["Value"] = "40";
                 c["ClientSettings"]["showTermsOfUse"]["Value"] = "false";
             });
+            // a second account on the same server, its address as Outlook gives it
+            var bob = new AccountSettingsObj { EMailAddress = "Bob@Example.org", ServerUrl = server.Url };
+            PersistentDataModelUserSettings.Instance.UserAccounts.Add(bob);
+            PersistentDataModelUserSettings.Instance.AvailableOutlookAccounts.Add(new AccountListObj(bob.EMailAddress));
             ControllerSettingsStatic.GenerateDefaultSettingsForEachMailAccount();
             ControllerSettingsStatic.ProcessSettings(account);
             var settings = DynamicDataModelSettings.Instance.SettingsList[account.EMailAddress];
@@ -151,6 +155,16 @@ namespace tests
             Assert.Equal("90", settings["automaticVerificationTimespan"].Value);
             Assert.Equal("false", settings["showTermsOfUse"].Value);
             Assert.Equal(40, ControllerServerIOStatic.GetVerificationTimeSpan(ControllerServerIOStatic.GenerateClient(account)));
+
+            // Each account has its own values: the other one keeps its defaults until its own sync, which finds
+            // it under its address as given; a later account leaves the synced entries as they are.
+            var bobs = DynamicDataModelSettings.Instance.SettingsList[bob.EMailAddress];
+            Assert.Equal("0", bobs["automaticVerificationTimespan"].Value);
+            ControllerSettingsStatic.ProcessSettings(bob);
+            Assert.Equal("40", bobs["automaticVerificationTimespan"].Value);
+            Assert.Equal("90", settings["automaticVerificationTimespan"].Value);
+            ControllerSettingsStatic.GenerateDefaultSettingsForEachMailAccount("carol@example.org");
+            Assert.False(settings["automaticVerificationTimespan"].IsInitialValue);
         }
 
         [Fact]

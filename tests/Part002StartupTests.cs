@@ -5,11 +5,15 @@ using System.Linq;
 using System.Threading;
 using AddinExpress.MSO;
 using com.milato.cs4outlook;
+using com.milato.cs4outlook.controllers;
 using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.models.emailclassification;
 using com.milato.cs4outlook.models.main;
 using com.milato.cs4outlook.models.transferdialog;
+using Ionic.Zip;
 using Microsoft.Win32;
+using NLog;
+using NLog.Config;
 using Tomers.WPF.Localization;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -119,19 +123,32 @@ namespace tests
             Assert.False(module.adxRibbonButton_MakeAWish.Visible);
             Assert.False(module.adxRibbonButton_MakeAWish.Enabled);
         }
-        [Fact]
-        public void J31_StartupTakesOverTheEarlierVersionAndSwitchesItOff()
+
+        /// <summary>
+        /// The earlier version's add-in key is switched off by its name as written ("CS4Outlook.AddinModule", matched
+        /// with its case); this add-in's own key (com.milato.cs4outlook.AddinModule) stays as it is. Mono's registry
+        /// lower-cases key names, so there the earlier version's key no longer matches: its switch-off is asserted only
+        /// where the key keeps its case. Without any add-in keys the switch-off fails (as a refused write does for a
+        /// normal user under HKLM); the import runs before it and stays (saved with the settings at shut-down).
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void J31_StartupTakesOverTheEarlierVersionAndSwitchesItOff(bool addinKeys)
         {
             // the test process's machine registry is a folder beside the tests (MONO_REGISTRY_PATH, tests.csproj)
             Assert.NotNull(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"));
             UserConfig("<UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly>");
             // what the earlier version left: its uninstall entry, its add-in registration and its settings in app data
             string uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{" + Guid.NewGuid() + "}";
-            string addin = @"Software\Microsoft\Office\Outlook\Addins\CS4Outlook.AddinModule";
+            string addins = @"Software\Microsoft\Office\Outlook\Addins";
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(uninstall))
                 key.SetValue("DisplayName", "Cryptshare for Outlook");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(addin))
-                key.SetValue("LoadBehavior", 3);
+            Registry.LocalMachine.DeleteSubKeyTree(addins, false);
+            if (addinKeys)
+                foreach (string name in new[] { "CS4Outlook.AddinModule", "com.milato.cs4outlook.AddinModule" })
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(addins + "\\" + name))
+                        key.SetValue("LoadBehavior", 3);
             string v1 = Path.Combine(home, "config", "Cryptshare for Outlook");
             Directory.CreateDirectory(v1);
             File.WriteAllText(Path.Combine(v1, "CS4OutlookUserConfig.xml"), "<cs4outlook><configuration>"
@@ -147,14 +164,48 @@ namespace tests
                 Assert.Equal("+49 170 1234567", account.SenderPhone);
                 Assert.Equal(ProxyTypes.DefinedProxy, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyType);
                 Assert.Equal(3128, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyPort);
-                Assert.Contains("https://v1.example.org", File.ReadAllText(Path.Combine(AppData, "CS4OutlookUserConfig.xml")));
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(addin))
-                    Assert.Equal(0, key.GetValue("LoadBehavior"));
+                if (addinKeys)
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(addins))
+                    {
+                        Assert.Contains("https://v1.example.org", File.ReadAllText(Path.Combine(AppData, "CS4OutlookUserConfig.xml")));
+                        using (RegistryKey own = key.OpenSubKey("com.milato.cs4outlook.AddinModule"))
+                            Assert.Equal(3, own.GetValue("LoadBehavior"));
+                        if (key.GetSubKeyNames().Contains("CS4Outlook.AddinModule"))
+                            using (RegistryKey earlier = key.OpenSubKey("CS4Outlook.AddinModule"))
+                                Assert.Equal(0, earlier.GetValue("LoadBehavior"));
+                    }
             }
             finally
             {
                 Registry.LocalMachine.DeleteSubKeyTree(uninstall, false);
-                Registry.LocalMachine.DeleteSubKeyTree(addin, false);
+                Registry.LocalMachine.DeleteSubKeyTree(addins, false);
+            }
+        }
+
+        /// <summary>
+        /// The support package takes the add-in's log as its shipped logging configuration writes it. Building the
+        /// package runs without WPF; preparing its mail names WPF's MessageBox (Mono cannot compile it), and the report of
+        /// that failure (ControllerExceptionsStatic, whose window is WPF) ends the run.
+        /// </summary>
+        [Fact]
+        public void J22_SupportPackageHoldsTheAddinsLog()
+        {
+            LoggingConfiguration old = LogManager.Configuration;
+            LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(ServerProcess.Root, "002_commilatocs4outlook", "NLog.dll.nlog"));
+            try
+            {
+                LogManager.GetLogger("J22").Info("entry for the support package");
+                var stop = Assert.Throws<TypeLoadException>(() => ControllerSupportData.CreateSupportDataMail());
+                Assert.Contains("ControllerExceptionsStatic", stop.Message);
+
+                string zip = Directory.GetFiles(Path.Combine(home, "data", "Temp", "CS4O-Temp", "SupportZip")).Single();
+                using (ZipFile package = ZipFile.Read(zip))
+                using (var reader = new StreamReader(package.Entries.Single(e => e.FileName.EndsWith("/CS4Outlook/CS4OutlookLog.log")).OpenReader()))
+                    Assert.Contains("entry for the support package", reader.ReadToEnd());
+            }
+            finally
+            {
+                LogManager.Configuration = old;
             }
         }
 

@@ -136,6 +136,9 @@ namespace com.milato.cs4outlook {
                 ControllerSystemIOStatic.LoadUserSettings(Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(),
                     "CS4OutlookUserConfig.xml"));
                 ControllerSystemIOStatic.ProcessPresetConfigStart();
+                // The proxy that the wizard or the earlier-version import stored applies from here on.
+                var proxy = models.main.PersistentDataModelUserSettings.Instance.GlobalUserSettings;
+                ControllerServerIOStatic.SetProxyServerReachability(proxy.ProxyType, proxy.ProxyUrl, proxy.ProxyPort, proxy.ProxyUser, proxy.ProxyPassword);
             }
             catch (Exception e) {
                 log.Error(e, "Failed to load the user settings!");

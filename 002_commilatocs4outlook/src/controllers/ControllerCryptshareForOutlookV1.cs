@@ -66,7 +66,7 @@ namespace com.milato.cs4outlook.controllers
                 {
                     // Every add-in key containing this text is switched off, not only one, and the
                     // progId argument is not consulted.
-                    if (subKeyName.IndexOf("CS4Outlook.AddinModule", StringComparison.OrdinalIgnoreCase) >= 0)
+                    if (subKeyName.Contains("CS4Outlook.AddinModule"))
                     {
                         using (RegistryKey subKey = registryKey.OpenSubKey(subKeyName, true))
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using com.milato.cs4outlook.controllers;
 using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.main.dataobjects;
@@ -59,10 +60,17 @@ namespace com.milato.cs4outlook.ViewModels
 
         public void RequestAndShowRecoveryCode()
         {
-            RecoveryCode = ControllerServerIOStatic.GenerateQuickRecoveryCode(ControllerServerIOStatic.GenerateClient(SelectedAccount));
-            OnPropertyChanged(nameof(RecoveryCode));
-            if (!string.IsNullOrEmpty(RecoveryCode))
-                MessageBox.Show(RecoveryCode, LanguageDictionary.Current.Translate<string>("QuickRecoveryGenerateWindowHeaderLabel", "Text"));
+            try
+            {
+                RecoveryCode = ControllerServerIOStatic.GenerateQuickRecoveryCode(ControllerServerIOStatic.GenerateClient(SelectedAccount));
+                OnPropertyChanged(nameof(RecoveryCode));
+                if (!string.IsNullOrEmpty(RecoveryCode))
+                    MessageBox.Show(RecoveryCode, LanguageDictionary.Current.Translate<string>("QuickRecoveryGenerateWindowHeaderLabel", "Text"));
+            }
+            catch (Exception e)
+            {
+                ControllerExceptionsStatic.ProcessException(e);
+            }
         }
     }
 }

@@ -739,16 +739,19 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
                         RedemptionHelper.AddSelectedClassificationInfoToEmail(olMailObj2.GetRDOmailFromOutlookMail(), PersistentDataModelEmailClassification.Instance.SelectedClassification);
 
                     // For example, prefix "[C] " and subject "Report" give "[C] Report". A null
-                    // prefix or suffix adds nothing. The subject is changed before the list check
-                    // and the dialogs below, so it stays changed when those cancel the send.
-                    log.Debug("Appending subject suffix and prefix if not empty...");
-                    //classification prefix and suffix
-                    olMailObj2.Subject = (PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectPrefix != null
-                        ? PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectPrefix
-                        : "") + olMailObj2.Subject +
-                                         (PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectSuffix != null
-                                             ? PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectSuffix
-                                             : "");
+                    // prefix or suffix adds nothing. The subject is changed only where the send goes
+                    // on below, so a send cancelled by the list check or a dialog leaves it as it was.
+                    Action addSubjectPrefixAndSuffix = () =>
+                    {
+                        log.Debug("Appending subject suffix and prefix if not empty...");
+                        //classification prefix and suffix
+                        olMailObj2.Subject = (PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectPrefix != null
+                            ? PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectPrefix
+                            : "") + olMailObj2.Subject +
+                                             (PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectSuffix != null
+                                                 ? PersistentDataModelEmailClassification.Instance.SelectedClassification.SubjectSuffix
+                                                 : "");
+                    };
 
                     log.Debug("Checking for selected classification...");
                     // The classification rules apply when ColorId is 1 or more. They also apply
@@ -782,6 +785,8 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
 
                         if (result == MessageBoxResult.OK)
                         {
+                            addSubjectPrefixAndSuffix();
+
                             // The ColorId is shifted down by one, so ColorId 1 is passed to
                             // SetCategory as 0.
                             EmailDataHelper.SetCategory(PersistentDataModelEmailClassification.Instance.SelectedClassification.Label, PersistentDataModelEmailClassification.Instance.SelectedClassification.ColorId - 1, ins.CurrentItem);
@@ -809,6 +814,8 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
                             MessageBoxImage.Error);
                         e.Cancel = true;
                     }
+                    else
+                        addSubjectPrefixAndSuffix();
                 }
             }
             catch (Exception exception)

@@ -193,11 +193,6 @@ namespace com.milato.cs4outlook.controllers.main
         {
             log.Trace("Started Process Setting Helper ...");
 
-            // SettingsList is indexed with the lower-cased address. This only finds the entry if
-            // the keys were stored in lower case. GenerateDefaultSettingsForEachMailAccount adds
-            // AccountEmail without lower-casing it.
-            accountSmtp = accountSmtp.ToLower();
-
             //NOTE This is very important because this is the list of supported settings
             if (!serverSettings.ContainsKey(value)) return;
 
@@ -306,9 +301,8 @@ namespace com.milato.cs4outlook.controllers.main
                 {
                     log.Trace("Generate default settings for account: {0}", address.AccountEmail);
 
-                    // Every account gets the shared default instances from the constant table, not
-                    // copies. Setting IsInitialValue below therefore marks the table entries
-                    // themselves as initial.
+                    // Every read of the constant table gives new instances, so each account gets its
+                    // own copies and setting IsInitialValue below marks only this account's entries.
                     var tmpVal = new SerializableDictionary<string, ServerOptionValue>
                     {
                         { "automaticVerificationTimespan", ConstantsModel.SERVER_SETTINGS_DEFAULT_VALUES["automaticVerificationTimespan"] },

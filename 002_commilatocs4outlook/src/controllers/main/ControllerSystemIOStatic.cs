@@ -101,9 +101,11 @@ namespace com.milato.cs4outlook.controllers.main
                     if (productCode != null)
                     {
                         log.Info("Earlier version found ({0}); taking over its settings.", productCode);
-                        ControllerCryptshareForOutlookV1.DeactivateCryptshareForOutlookV1(productCode);
+                        // The import goes first: a registry that refuses the switch-off (a normal
+                        // user under HKLM) leaves the settings taken over all the same.
                         ControllerCryptshareForOutlookV1.ImportCryptshareForOutlookV1Settings(
                             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar);
+                        ControllerCryptshareForOutlookV1.DeactivateCryptshareForOutlookV1(productCode);
                         SaveSettings();
                     }
                 }

@@ -161,7 +161,7 @@ namespace com.milato.cs4outlook.controllers.transferdialog
 
             // With several allowed modes, only those radio buttons stay visible. A remembered
             // option that is now hidden is replaced by a visible one; where two are visible, the
-            // later block wins, so Generated overrides Own or None.
+            // later block wins, so Generated overrides Own or None, and Own overrides None.
             if (allowedPasswordModes.Count > 1)
             {
                 viewTransSet.rbNoPw.Visibility = System.Windows.Visibility.Collapsed;
@@ -246,15 +246,15 @@ namespace com.milato.cs4outlook.controllers.transferdialog
                         viewTransSet.DynamicDataModelPasswortInput.PasswordStateNoPassword = true;
                     }
 
-                    if (viewTransSet.rbGenPw.Visibility == System.Windows.Visibility.Visible)
+                    if (viewTransSet.rbOwnPw.Visibility == System.Windows.Visibility.Visible)
                     {
                         viewTransSet.DynamicDataModelPasswortInput.PasswordStateNoPassword = false;
                         viewTransSet.DynamicDataModelPasswortInput.PasswordStateGeneratedPassword = false;
                         viewTransSet.DynamicDataModelPasswortInput.PasswordStateOwnPassword = false;
 
-                        viewTransSet.rbGenPw.IsChecked = new bool?(true);
-                        PersistentDataModelUserSettings.Instance.LastTransferSettings.PasswordOption = PasswordOptions.Generated;
-                        viewTransSet.DynamicDataModelPasswortInput.PasswordStateGeneratedPassword = true;
+                        viewTransSet.rbOwnPw.IsChecked = new bool?(true);
+                        PersistentDataModelUserSettings.Instance.LastTransferSettings.PasswordOption = PasswordOptions.Own;
+                        viewTransSet.DynamicDataModelPasswortInput.PasswordStateOwnPassword = true;
                     }
                 }
 

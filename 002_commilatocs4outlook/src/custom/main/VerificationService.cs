@@ -219,7 +219,7 @@ namespace com.milato.cs4outlook.custom.main
                 // old.
                 rdoItems.Sort("ReceivedTime", true); //sort items, to get the newst verification code
 
-                for (var i = 1; i < rdoItems.Count; i++)
+                for (var i = 1; i <= rdoItems.Count; i++)
                 {
                     if (!(rdoItems[i] is RDOMail rdoMail)) continue;
                     // Because the list is sorted newest first, every remaining mail is older too.

@@ -10,8 +10,11 @@ namespace com.milato.cs4outlook.models.main
     /// </summary>
     public static class ConstantsModel
     {
-        /// <summary>Defaults of the settings a server may control, used until the server sends its values.</summary>
-        public static readonly IDictionary<string, ServerOptionValue> SERVER_SETTINGS_DEFAULT_VALUES = new Dictionary<string, ServerOptionValue>
+        /// <summary>
+        /// Defaults of the settings a server may control, used until the server sends its values;
+        /// each read gives new instances, so every account holds its own.
+        /// </summary>
+        public static IDictionary<string, ServerOptionValue> SERVER_SETTINGS_DEFAULT_VALUES => new Dictionary<string, ServerOptionValue>
         {
             { "automaticVerificationTimespan", Default("0") },
             { "showPaperclipHint", Default("true") },
