@@ -210,34 +210,25 @@ namespace tests
         }
 
         /// <summary>
-        /// The compose window's mail is connected to the per-mail events as InspectorActivate connects it. Without
-        /// the pane (no WPF here) and with activation by size off (a negative threshold for an account without
-        /// settings), an added attachment and a close leave the mail as the user made it.
+        /// The compose window's mail is connected to the per-mail events as InspectorActivate connects it. Without the
+        /// pane (no WPF here) an added attachment and a close leave the mail as the user made it: under Mono the size check
+        /// stops where the sender's address is read (it releases the stand-in's objects), and the close finds no pane.
         /// </summary>
         [Fact]
         public void ComposeMailEventsLeaveTheMailAsItIsWithoutThePane()
         {
             UserConfig("<UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly>");
             AddinModule module = Start();
-            var threshold = ConstantsModel.SERVER_SETTINGS_DEFAULT_VALUES["forceCryptshareAttachmentSizeMin"];
-            threshold.Value = "-1";
-            try
-            {
-                var mail = (Outlook.MailItem)module.OutlookApp.CreateItem(Outlook.OlItemType.olMailItem);
-                mail.Display();
-                AddinModuleEvents.Instance.adxOutlookEvents.RaiseInspectorActivate(module.OutlookApp.ActiveInspector(), "Drafts");
-                string file = Path.Combine(home, "large.bin");
-                File.WriteAllBytes(file, new byte[2 * 1024 * 1024]);
+            var mail = (Outlook.MailItem)module.OutlookApp.CreateItem(Outlook.OlItemType.olMailItem);
+            mail.Display();
+            AddinModuleEvents.Instance.adxOutlookEvents.RaiseInspectorActivate(module.OutlookApp.ActiveInspector(), "Drafts");
+            string file = Path.Combine(home, "large.bin");
+            File.WriteAllBytes(file, new byte[2 * 1024 * 1024]);
 
-                mail.Attachments.Add(file);
-                Assert.Equal(1, mail.Attachments.Count);
-                mail.Close(Outlook.OlInspectorClose.olDiscard);
-                Assert.False(module.OutlookApp.ActiveInspector()?.CurrentItem == mail, "the compose window stayed open");
-            }
-            finally
-            {
-                threshold.Value = "0";
-            }
+            mail.Attachments.Add(file);
+            Assert.Equal(1, mail.Attachments.Count);
+            mail.Close(Outlook.OlInspectorClose.olDiscard);
+            Assert.False(module.OutlookApp.ActiveInspector()?.CurrentItem == mail, "the compose window stayed open");
         }
 
         /// <summary>
