@@ -140,7 +140,7 @@ namespace AddinExpress.MSO
     /// Events of the one mail it is connected to (close, attachment added, forward). Subclasses
     /// override the events they handle.
     /// </summary>
-    public class ADXOutlookItemEvents : IDisposable
+    public class ADXOutlookItemEvents
     {
         private ItemEvents_10_Event events;
 
@@ -174,11 +174,6 @@ namespace AddinExpress.MSO
             }
             events = null;
             ItemObj = null;
-        }
-
-        public void Dispose()
-        {
-            RemoveConnection();
         }
 
         public virtual void ProcessClose(ADXCancelEventArgs e)

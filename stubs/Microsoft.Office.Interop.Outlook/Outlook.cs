@@ -567,7 +567,6 @@ namespace Microsoft.Office.Interop.Outlook
             ItemAdd?.Invoke(item);
         }
 
-
         IEnumerator IEnumerable.GetEnumerator()
         {
             return Contents.ToList().GetEnumerator();
