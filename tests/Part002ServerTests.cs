@@ -204,6 +204,8 @@ namespace tests
             var headers = server.MailHeaders(account.EMailAddress).Split(new[] { "\r\n" }, StringSplitOptions.None)
                 .Select(l => l.Split(new[] { ": " }, 2, StringSplitOptions.None)).ToDictionary(h => h[0], h => h[1]);
             var mail = outlook.Deliver("noreply@localhost", null, account.EMailAddress, "Verification", "", headers);
+            // an arriving item that is no mail (EmailDataHelper.GetMailItemById gives none) has no code: the search goes on
+            Assert.Null(RedemptionHelper.SearchForHeaderTag("X-Vericode", null, null));
             client.ConfirmSenderVerification(RedemptionHelper.SearchForHeaderTag("X-Vericode", null, mail));
             Assert.True(ControllerServerIOStatic.GetVerificationState(ControllerServerIOStatic.GenerateClient(account)).Verified);
         }

@@ -164,10 +164,13 @@ namespace tests
                 Assert.Equal("+49 170 1234567", account.SenderPhone);
                 Assert.Equal(ProxyTypes.DefinedProxy, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyType);
                 Assert.Equal(3128, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyPort);
+                // saved at shut-down, the taken-over settings load again
+                ControllerSystemIOStatic.AddInShutDown();
+                ControllerSystemIOStatic.LoadUserSettings(Path.Combine(AppData, "CS4OutlookUserConfig.xml"));
+                Assert.Equal("https://v1.example.org", Assert.Single(PersistentDataModelUserSettings.Instance.UserAccounts).ServerUrl);
                 if (addinKeys)
                     using (RegistryKey key = Registry.LocalMachine.OpenSubKey(addins))
                     {
-                        Assert.Contains("https://v1.example.org", File.ReadAllText(Path.Combine(AppData, "CS4OutlookUserConfig.xml")));
                         using (RegistryKey own = key.OpenSubKey("com.milato.cs4outlook.AddinModule"))
                             Assert.Equal(3, own.GetValue("LoadBehavior"));
                         if (key.GetSubKeyNames().Contains("CS4Outlook.AddinModule"))

@@ -136,9 +136,6 @@ namespace com.milato.cs4outlook {
                 ControllerSystemIOStatic.LoadUserSettings(Path.Combine(ControllerSystemIOStatic.GetAppDataFolder(),
                     "CS4OutlookUserConfig.xml"));
                 ControllerSystemIOStatic.ProcessPresetConfigStart();
-                // The proxy that the wizard or the earlier-version import stored applies from here on.
-                var proxy = models.main.PersistentDataModelUserSettings.Instance.GlobalUserSettings;
-                ControllerServerIOStatic.SetProxyServerReachability(proxy.ProxyType, proxy.ProxyUrl, proxy.ProxyPort, proxy.ProxyUser, proxy.ProxyPassword);
             }
             catch (Exception e) {
                 log.Error(e, "Failed to load the user settings!");
@@ -199,6 +196,9 @@ namespace com.milato.cs4outlook {
             // remote logging, server settings and language packs) do not hold up Outlook's start.
             worker.DoWork += async (c, d) => {
                 controllers.main.ControllerSystemIOStatic.AddInStartup(availableAccountList);
+                // The proxy that the wizard or the earlier-version import stored applies from here on.
+                var proxy = models.main.PersistentDataModelUserSettings.Instance.GlobalUserSettings;
+                ControllerServerIOStatic.SetProxyServerReachability(proxy.ProxyType, proxy.ProxyUrl, proxy.ProxyPort, proxy.ProxyUser, proxy.ProxyPassword);
 
                 InitializeDependencies();
 

@@ -37,7 +37,8 @@ namespace com_milato_cs4outlook
         }
 
         /// <summary>
-        /// An attachment added to the mail can turn the pane of the active compose window on.
+        /// An attachment added to the mail can turn the pane of the active compose window on; an
+        /// active pane is not started again.
         /// </summary>
         public override void ProcessAttachmentAdd(object attachment)
         {
@@ -46,12 +47,20 @@ namespace com_milato_cs4outlook
             {
                 var formsCollection = AddinModule.CurrentInstance.adxOlFormsCollection_mailInspector;
                 var form = ControllerMailInspectorStatic.GetForm(AddinModule.CurrentInstance.OutlookApp.ActiveInspector(), formsCollection);
+                if (form != null && IsPaneActive(form))
+                    return;
                 ControllerMailInspectorStatic.CheckAutomaticCryptshareActivationOnAttachmentDrop(attachment as Attachment, form);
             }
             catch (System.Exception ex)
             {
                 log.Warn(ex, "Failed to process outlook item events class attachment add!");
             }
+        }
+
+        /// <summary>The pane of the compose window is on: the send routine is not called again.</summary>
+        private static bool IsPaneActive(com.milato.cs4outlook.views.main.InspectorSubpaneHost form)
+        {
+            return form.WPFSubPaneHost.DynamicModelAttachmentManager.IsCryptshareActive;
         }
 
         /// <summary>

@@ -71,7 +71,6 @@ namespace com.milato.cs4outlook.controllers.main
                 return;
             log.Info("Applying the preset user settings {0}", presetFile);
             LoadUserSettings(presetFile);
-            SaveSettings();
         }
 
         /// <summary>Writes the user settings to the app data folder.</summary>
@@ -106,7 +105,6 @@ namespace com.milato.cs4outlook.controllers.main
                         ControllerCryptshareForOutlookV1.ImportCryptshareForOutlookV1Settings(
                             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar);
                         ControllerCryptshareForOutlookV1.DeactivateCryptshareForOutlookV1(productCode);
-                        SaveSettings();
                     }
                 }
                 catch (Exception e)

@@ -532,8 +532,10 @@ namespace com.milato.cs4outlook.custom.main
                 TransUplInfObj.DraftMessageEntryID = item.EntryID;
                 _originalMailItemId = item.EntryID;
 
-                // The inspector is closed with saving. After this, item is only used for reading
+                // The inspector is closed with saving, with the per-mail events unhooked so the close
+                // handler does not ask about the draft. After this, item is only used for reading
                 // its Subject and Body.
+                AddinModuleEvents.Instance.OutlookItemEvents?.RemoveConnection();
                 item.Close(Outlook.OlInspectorClose.olSave);
 
                 // A missing sender address on the Redemption copy is filled in with the address

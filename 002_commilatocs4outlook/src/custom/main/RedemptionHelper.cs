@@ -148,9 +148,11 @@ namespace com.milato.cs4outlook.custom.main
                 AddXHeaderToRdoMailItem(mail, classification.HeaderName, classification.HeaderValue);
         }
 
-        /// <summary>The value of an internet header of the mail, found in its transport headers.</summary>
+        /// <summary>The value of an internet header of the mail, found in its transport headers; none without a mail.</summary>
         public static string SearchForHeaderTag(string headerName, RDOMail rdoMail, Outlook.MailItem mail)
         {
+            if (rdoMail == null && mail == null)
+                return null;
             RDOMail message = rdoMail ?? mail.GetRDOmailFromOutlookMail();
             return SmtpHelper.SearchForHeaderTag(headerName, Convert.ToString(message[TransportHeadersTag]));
         }

@@ -20,12 +20,14 @@ namespace com.milato.cs4outlook.models.attachmentmanager
 
         /// <summary>
         /// Adds the file unless one of the same name is already listed (the transfer keeps files
-        /// by name); false when it was not added.
+        /// by name); the same file listed again stays listed once; false when another file of
+        /// that name is listed.
         /// </summary>
         public bool AttachmentAdd(AttachmentObj attachment)
         {
-            if (Attachments.Any(x => string.Equals(x.FileName, attachment.FileName, System.StringComparison.OrdinalIgnoreCase)))
-                return false;
+            var listed = Attachments.FirstOrDefault(x => string.Equals(x.FileName, attachment.FileName, System.StringComparison.OrdinalIgnoreCase));
+            if (listed != null)
+                return string.Equals(listed.FilePath, attachment.FilePath, System.StringComparison.OrdinalIgnoreCase);
             Attachments.Add(attachment);
             return true;
         }

@@ -29,7 +29,7 @@ namespace com.milato.cs4outlook.models.main
             { "keepOutgoingAttachmentSizeMax", Default("0") },
             { "keepOutgoingAttachmentSizePrompt", Default("0") },
             { "allowSettingsFromPropertyFiles", Default("false") },
-            { "forceCryptshareAttachmentSizeMin", Default("0") },
+            { "forceCryptshareAttachmentSizeMin", Default("-1") },
         };
 
         private static ServerOptionValue Default(string value)
