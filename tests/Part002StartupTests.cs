@@ -44,12 +44,17 @@ namespace tests
 
         private string AppData => Path.Combine(home, "config", "CS4Outlook");
 
-        /// <summary>Writes the user settings file the add-in reads at start-up (elements of PersistentDataModelUserSettings).</summary>
+        /// <summary>
+        /// Writes the user settings file the add-in reads at start-up (elements of PersistentDataModelUserSettings).
+        /// The start-up search for notification mails is off: it ends by counting the transfer list for the ribbon badge,
+        /// a list whose records have WPF members (no PresentationCore here).
+        /// </summary>
         private void UserConfig(string elements)
         {
             Directory.CreateDirectory(AppData);
             File.WriteAllText(Path.Combine(AppData, "CS4OutlookUserConfig.xml"),
-                "<?xml version=\"1.0\"?><PersistentDataModelUserSettings><LastTransferManagerView>-1</LastTransferManagerView>" + elements + "</PersistentDataModelUserSettings>");
+                "<?xml version=\"1.0\"?><PersistentDataModelUserSettings><LastTransferManagerView>-1</LastTransferManagerView>"
+                + "<SearchDelayTimerSecondsNewNotifications>-1</SearchDelayTimerSecondsNewNotifications>" + elements + "</PersistentDataModelUserSettings>");
         }
 
         /// <summary>

@@ -58,7 +58,8 @@ namespace com.milato.cs4outlook.controllers
 
         /// <summary>
         /// Looks through the Inboxes for notification mails that came while Outlook was closed
-        /// (at most MaximumSearchDaysSinceShutdown days back, MaximumItemsToSearch mails each).
+        /// (at most MaximumSearchDaysSinceShutdown days back, MaximumItemsToSearch mails each),
+        /// then counts the ribbon badge again.
         /// </summary>
         public static void CheckForNotificationEmailsWhileOutlookWasShutdown()
         {
@@ -77,6 +78,7 @@ namespace com.milato.cs4outlook.controllers
                     log.Warn(e, "Failed to search a store for notification mails.");
                 }
             }
+            ControllerTransferManagerStatic.CheckUndownloadedTransfers();
         }
 
         /// <summary>The Inbox of every store and its subfolders, by path.</summary>
@@ -187,12 +189,12 @@ namespace com.milato.cs4outlook.controllers
         /// </summary>
         internal static void DownloadTransfer(TransferDownloadInfoObj transfer, string password, string targetFolder, WebClient client)
         {
-            string baseUrl = transfer.DownloadUrl + (transfer.DownloadUrl.Contains("?") ? "&" : "?") + "password=" + Uri.EscapeDataString(password ?? "");
+            string baseUrl = DownloadLink(transfer, password);
             DynamicDataModelTransferManagerList.Instance.ListOfDownloadWebClients[transfer.ReceivedMessageEntryID] = client;
             transfer.InProgress = true;
             try
             {
-                string[] files = client.DownloadString(baseUrl).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] files = ListTransferFiles(transfer, password, client);
                 transfer.PasswordBased = !string.IsNullOrEmpty(password);
                 Directory.CreateDirectory(targetFolder);
                 transfer.DownloadedFiles.Clear();
@@ -213,6 +215,17 @@ namespace com.milato.cs4outlook.controllers
                 DynamicDataModelTransferManagerList.Instance.ListOfDownloadWebClients.Remove(transfer.ReceivedMessageEntryID);
                 ControllerSystemIOStatic.SaveTransferHistory();
             }
+        }
+
+        /// <summary>The names of the transfer's files, as the server lists them at its download link.</summary>
+        internal static string[] ListTransferFiles(TransferDownloadInfoObj transfer, string password, WebClient client)
+        {
+            return client.DownloadString(DownloadLink(transfer, password)).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        private static string DownloadLink(TransferDownloadInfoObj transfer, string password)
+        {
+            return transfer.DownloadUrl + (transfer.DownloadUrl.Contains("?") ? "&" : "?") + "password=" + Uri.EscapeDataString(password ?? "");
         }
 
         /// <summary>

@@ -52,6 +52,15 @@ namespace com.milato.cs4outlook.custom
                 CustomCommands.ExecuteAcceptImportSettingsCommand, CustomCommands.CanExecuteAcceptImportSettingsCommand));
         }
 
+        /// <summary>Shows the settings panel of the transfer's kind alone: message only, files only, or both.</summary>
+        public void ShowSettingsOfKind(bool message, bool files)
+        {
+            spEml.Visibility = message && !files ? Visibility.Visible : Visibility.Collapsed;
+            spEmlAndFiles.Visibility = message && files ? Visibility.Visible : Visibility.Collapsed;
+            spFiles.Visibility = message ? Visibility.Collapsed : Visibility.Visible;
+            Visibility = Visibility.Visible;
+        }
+
         private void FolderButton_Click(object sender, RoutedEventArgs e)
         {
             FolderBrowserDialog dlg = new FolderBrowserDialog();

@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
@@ -7,6 +9,7 @@ using System.Windows.Input;
 using com.milato.cs4outlook.controllers;
 using com.milato.cs4outlook.controllers.main;
 using com.milato.cs4outlook.custom;
+using com.milato.cs4outlook.custom.helpers;
 using com.milato.cs4outlook.models;
 using com.milato.cs4outlook.models.main;
 using NLog;
@@ -61,7 +64,8 @@ namespace com.milato.cs4outlook.viewmodels
 
         /// <summary>
         /// Downloads when everything is there: a transfer still available, a folder (else the
-        /// settings are shown), the password when the server asks for one (else its input is shown).
+        /// settings of the transfer's kind are shown), the password when the server asks for one
+        /// (else its input is shown).
         /// </summary>
         public void CheckDownloadPrerequisites(WebClient client)
         {
@@ -73,19 +77,24 @@ namespace com.milato.cs4outlook.viewmodels
                 return;
             }
             string folder = PersistentDataModelUserSettings.Instance.LastTransferSettings?.DownloadTargertDirectory ?? PersistentDataModelUserSettings.Instance.DownloadSettings.FolderLocation;
-            if (string.IsNullOrEmpty(folder))
-            {
-                _view.downloadImportSetting.Visibility = Visibility.Visible;
-                return;
-            }
-
-            Dispatch(() => _view.Expander.IsExpanded = true);
+            bool chooseSettings = string.IsNullOrEmpty(folder);
+            if (!chooseSettings)
+                Dispatch(() => _view.Expander.IsExpanded = true);
             Task.Run(() =>
             {
                 try
                 {
+                    if (chooseSettings)
+                    {
+                        // the kind of the transfer (message, files or both) comes from its file list
+                        string[] files = ControllerDownloadManagerStatic.ListTransferFiles(TransferDownloadInfoObj, Password, client);
+                        bool message = files.Any(x => ConfidentialMessageHelper.IsConfidentialMessage(Path.GetFileName(x)));
+                        Dispatch(() => _view.downloadImportSetting.ShowSettingsOfKind(message, files.Length > (message ? 1 : 0)));
+                        return;
+                    }
                     ControllerDownloadManagerStatic.DownloadTransfer(TransferDownloadInfoObj, Password, folder, client);
                     Dispatch(() => TransferDownloadInfoObj.ImportedMessageEntryID = ControllerDownloadManagerStatic.ImportDownloadedFiles(TransferDownloadInfoObj.ReceivedMessageEntryID, TransferDownloadInfoObj.DownloadedFiles));
+                    Dispatch(() => ControllerTransferManagerStatic.CheckUndownloadedTransfers());
                     ControllerSystemIOStatic.SaveTransferHistory();
                 }
                 catch (WebException e) when ((e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Forbidden)
