@@ -835,6 +835,8 @@ namespace com.milato.cs4outlook
                         {
                             WindowConditionDialog windowCondition = new WindowConditionDialog(controllerMailInspector.CryptshareHasToStayActivated);
                             windowCondition.ShowDialog();
+                            controllerMailInspector.StartConditionList = backupStartConditionList;
+                            controllerMailInspector.CloseConditionList = backupCloseConditionList;
                             return false;
                         }
 
