@@ -194,7 +194,7 @@ namespace com.milato.cs4outlook {
             var worker = new BackgroundWorker();
             // This runs after Startup has returned, so the slower setup steps (account processing,
             // remote logging, server settings and language packs) do not hold up Outlook's start.
-            worker.DoWork += async (c, d) => {
+            worker.DoWork += (c, d) => {
                 controllers.main.ControllerSystemIOStatic.AddInStartup(availableAccountList);
                 // The proxy that the wizard or the earlier-version import stored applies from here on.
                 var proxy = models.main.PersistentDataModelUserSettings.Instance.GlobalUserSettings;
@@ -204,7 +204,7 @@ namespace com.milato.cs4outlook {
 
                 try {
                     addinModuleInstance.RemoteLogging = new RemoteLogging();
-                    await addinModuleInstance.RemoteLogging.Configure();
+                    addinModuleInstance.RemoteLogging.Configure().GetAwaiter().GetResult();
                 }
                 catch (Exception ex) {
                     log.Warn(ex, "Remote logging could not be initialized and configured.");

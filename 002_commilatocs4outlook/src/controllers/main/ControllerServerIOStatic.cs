@@ -222,7 +222,7 @@ namespace com.milato.cs4outlook.controllers.main
                     var proxy = WebRequest.GetSystemWebProxy();
                     proxy.Credentials = CredentialCache.DefaultCredentials;
                     if (proxy.Credentials == null)
-                        MessageBox.Show("ASK FOR CREDENTIALS");
+                        AskForProxyCredentials();
 
                     log.Debug("Set DefaultWebProxy to SystemProxy");
                     WebRequest.DefaultWebProxy = proxy;
@@ -237,6 +237,12 @@ namespace com.milato.cs4outlook.controllers.main
             {
                 log.Error(e, "Failed to set proxy server reachability!");
             }
+        }
+
+        // On its own, so that the start-up worker can set the proxy where no WPF is loaded (Mono).
+        private static void AskForProxyCredentials()
+        {
+            MessageBox.Show("ASK FOR CREDENTIALS");
         }
 
         public static void CheckServerAvailabilityAsync(string host, int port, int timeout = 15000,
