@@ -14,9 +14,8 @@ abstract class Parser
         if (String.IsNullOrEmpty(regExPattern))
             throw new ArgumentException("Regex pattern is not defined.");
 
-        // The pattern goes through String.Format, so braces in it must be valid format syntax or
-        // this throws.
-        _regEx = new Regex(String.Format(regExPattern));
+        // The pattern is used as given, so braces in it keep their regular expression meaning.
+        _regEx = new Regex(regExPattern);
     }
 
     public abstract ParserResponse Parse(string contentToParse);
