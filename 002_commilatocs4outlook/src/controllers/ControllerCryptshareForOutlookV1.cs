@@ -62,6 +62,10 @@ namespace com.milato.cs4outlook.controllers
             String key = @"Software\Microsoft\Office\Outlook\Addins\";
             using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(key))
             {
+                if (registryKey == null)
+                {
+                    return;
+                }
                 foreach (String subKeyName in registryKey.GetSubKeyNames())
                 {
                     // Every add-in key containing this text is switched off, not only one, and the
@@ -131,7 +135,10 @@ namespace com.milato.cs4outlook.controllers
                         {
                             // A non-numeric port text throws a FormatException and aborts the
                             // whole import.
-                            settings.ProxyPort = Convert.ToInt32(innerText);
+                            if (!String.IsNullOrWhiteSpace(innerText))
+                            {
+                                settings.ProxyPort = Convert.ToInt32(innerText);
+                            }
                             settings.IsUserenabledProxyPort = Convert.ToBoolean(name);
                         }
                         else if (idName.Equals("proxy_checked") && innerText.Equals("true"))
