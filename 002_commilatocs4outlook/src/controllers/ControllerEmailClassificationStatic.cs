@@ -231,15 +231,16 @@ namespace com.milato.cs4outlook.controllers
 
             // A selection left over from another account is kept only if it is the same object in
             // the new account's list. Otherwise the account's PreselectionId is used, and if that
-            // is missing, the first entry. When the id matches nothing, Find returns null and the
-            // lines after the selection read members of that null.
+            // is missing, the first entry. When the id matches nothing, the first entry is used as
+            // well.
             if(PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.ClassificationSettingsList.Contains(PersistentDataModelEmailClassification.Instance.SelectedClassification))
             {
                 classificationSettingObj = PersistentDataModelEmailClassification.Instance.SelectedClassification;
                 log.Trace("Found classification ID# " + classificationSettingObj?.ID + ". Can be used after account switching.");
             } else if (PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.PreselectionId != null)
             {
-                classificationSettingObj = PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.ClassificationSettingsList.Find(x => x.ID.Equals(PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.PreselectionId, StringComparison.OrdinalIgnoreCase));
+                classificationSettingObj = PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.ClassificationSettingsList.Find(x => x.ID.Equals(PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.PreselectionId, StringComparison.OrdinalIgnoreCase))
+                    ?? PersistentDataModelEmailClassification.Instance.ActiveClassificationObjectList.ClassificationSettingsList.ElementAt(0);
                 log.Trace("Found preselected classification ID# " + classificationSettingObj?.ID + ".");
             } else
             {
