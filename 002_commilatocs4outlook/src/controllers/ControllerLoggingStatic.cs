@@ -32,8 +32,8 @@ namespace com.milato.cs4outlook.controllers
                 // no configuration; the catch logs that.
                 var rule = LogManager.Configuration.LoggingRules.First();
 
-                // The rule is enabled from logLvl up to Error. Fatal lies outside this range.
-                rule.SetLoggingLevels(logLvl, NLog.LogLevel.Error);
+                // The rule is enabled from logLvl up to Fatal.
+                rule.SetLoggingLevels(logLvl, NLog.LogLevel.Fatal);
 
                 log.Debug("Reconfiguring existing logger...");
                 // Without this call, existing loggers keep their old levels.
