@@ -785,6 +785,8 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
                     {
                         log.Info("Zip file creation thread completed.");
 
+                        zipFile.Dispose();
+
                         // Hide circular progess bar...
                         _wpfSubPaneHost.DynamicModelAttachmentManager.CircularProgressBarIsVisible = false;
 
@@ -820,7 +822,8 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
                 }
                 finally
                 {
-                    zipFile?.Dispose();
+                    if (!ZipWorker.IsBusy)
+                        zipFile?.Dispose();
                 }
             }
             catch (Exception ex)
@@ -836,11 +839,10 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
             // Cancel procedure and clean up created file, if user wants to cancel operation...
             if (ZipWorker.CancellationPending)
             {
-                log.Debug("Canceling save progress and disposing zipper...");
+                log.Debug("Canceling save progress...");
 
                 e.Cancel = true;
 
-                zip.Dispose();
                 zip = null;
             }
 
