@@ -1280,9 +1280,13 @@ namespace com.milato.cs4outlook.controllers.attachmentmanager
                         AddAttachments(fileNameList);
                     }
                 }
-                else
+                else if (wpfSubPaneHost.DynamicModelAttachmentManager.IsCryptshareActive)
                 {
                     AddAttachments(fileNameList, wpfSubPaneHost);
+                }
+                else
+                {
+                    AddAttachments(fileNameList);
                 }
             }
             catch (Exception e)
