@@ -69,7 +69,10 @@ namespace com.milato.cs4outlook.controllers.settingswizard {
 				else {
 					// addrEntry is passed by value, so anything the method fetches is never
 					// assigned back here and is not released by the finally below.
-					SettingUpOutlookAccount ( accSetObj, olAcc, addrEntry );
+					// Outside Outlook 2007 the method releases the account itself.
+					Account accToSetUp = olAcc;
+					if ( !AddinModule.CurrentInstance._isOutlook2007 ) olAcc = null;
+					SettingUpOutlookAccount ( accSetObj, accToSetUp, addrEntry );
 				}
 
 				// "*" marks a field the server could not fill; it is turned into an empty string
@@ -89,8 +92,8 @@ namespace com.milato.cs4outlook.controllers.settingswizard {
 				_logger.Warn ( exc );
 			}
 			finally {
-				// olAcc can already have been released inside SettingUpOutlookAccount, so this
-				// releases the same reference a second time.
+				// olAcc is cleared when SettingUpOutlookAccount releases the account, so this
+				// releases only a reference still held here.
 				if ( olAcc != null ) System.Runtime.InteropServices.Marshal.ReleaseComObject ( olAcc );
 				if ( addrEntry != null ) System.Runtime.InteropServices.Marshal.ReleaseComObject ( addrEntry );
 			}
