@@ -124,6 +124,9 @@ namespace com.milato.cs4outlook.custom.helpers
             catch (Exception e)
             {
                 _logger.Warn(e, "Something went wrong while trying to create the encrypted message. Send process will be aborted.");
+                // The partly built message is not handed on, so it does not stay in the folder.
+                createdMessage?.Delete();
+                throw;
             }
             finally
             {
@@ -139,9 +142,9 @@ namespace com.milato.cs4outlook.custom.helpers
                     Marshal.ReleaseComObject(targetFolder);
             }
 
-            // Exceptions inside the try are only logged, so a failure after Items.Add still
-            // returns the partly built message; a null result only comes from a failure before or
-            // during Items.Add and surfaces here as an exception.
+            // Exceptions inside the try are logged and rethrown, so no partly built message is
+            // returned; a null result only comes from Items.Add returning no item and surfaces
+            // here as an exception.
             return createdMessage ?? throw new ArgumentNullException("The rdoMail is null. The confidential message could not be created. The send process will be aborted.");
         }
 
