@@ -23,7 +23,8 @@ namespace com.milato.cs4outlook.custom.helpers
                 {
                     if (subKey == null) return false;
                     // GetValueKind throws when the value name does not exist, so a missing value
-                    // surfaces as an exception instead of false.
+                    // is detected first and reported as false.
+                    if (subKey.GetValue(value, null) == null) return false;
                     RegistryValueKind valueKind = subKey.GetValueKind(value);
                     if (valueKind != kind) return false;
 
