@@ -831,7 +831,7 @@ namespace com.milato.cs4outlook.custom.main
                 // StartUpload.
                 if (_inspector != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(_inspector);
                 if (item != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
-                if (tempInspector != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(tempInspector);
+                if (tempInspector != null && !ReferenceEquals(tempInspector, _inspector)) System.Runtime.InteropServices.Marshal.ReleaseComObject(tempInspector);
             }
         }
 
