@@ -249,6 +249,9 @@ namespace com.milato.cs4outlook.custom.main
                                 embedAttResultList,
                                 origSubject);
 
+                            if (transUploadInfoObj.SentMessageEntryID == null)
+                                return false;
+
                             // #131167, #131244
                             ControllerSystemIOStatic.SaveTransferHistory();
                             // History is saved before the temp folder and the original draft are
@@ -658,16 +661,19 @@ namespace com.milato.cs4outlook.custom.main
                 if (transSettingsObj.AddAttachmentToSentItem)
                     RedemptionHelper.AddEmailAttachments(sentMail, fileList);
                 else
+                {
+                    sentMail.Save();
                     EmailDataHelper.AddFileLinkToEmail(sentMail.EntryID,
                         fileList.Select(x => x.FilePath).ToList(),
                         FileLinkInfoTextReplacementType.SentMail);
+                }
 
                 if (transSettingsObj.IsClassificationEnabled())
                     RedemptionHelper.SetCategory(transSettingsObj.TransferClassification.Label, transSettingsObj.TransferClassification.ColorId - 1, sentMail);
 
                 try
                 {
-                    // A failure to save or export is only logged, and the entry ID is still
+                    // A failure to save or export is logged and passed on, so no entry ID is
                     // returned.
                     if (transUplInfoObj.ErrorStatus.State != UploadErrorState.PendingUserInput)
                     {
@@ -685,6 +691,7 @@ namespace com.milato.cs4outlook.custom.main
                 catch (Exception ex)
                 {
                     log.Warn(ex);
+                    throw;
                 }
 
                 log.Trace("Finished to save email to sent folder.");
