@@ -133,6 +133,15 @@ namespace com.milato.cs4outlook.ipc
                 catch (Exception e)
                 {
                     _log.Warn(e);
+                    try
+                    {
+                        // Frees the pipe for the next client if it is still held by this one.
+                        server.Disconnect();
+                    }
+                    catch (Exception)
+                    {
+                        // The pipe was not connected.
+                    }
                 }
             }
         }
