@@ -53,11 +53,11 @@ namespace com.milato.cs4outlook.models
             {
                 _currentProgress = value;
                 // Writes the backing field directly, so the CurrentProgressString setter is
-                // bypassed and no change notification is raised for CurrentProgressString. A view
-                // bound to that string is not refreshed from here. value.ToString() uses the
-                // current culture, so 43.5 may come out as "43,5 %".
+                // bypassed; the change notification for CurrentProgressString is raised below.
+                // value.ToString() uses the current culture, so 43.5 may come out as "43,5 %".
                 _currentProgressString = value.ToString() + " %";
                 OnPropertyChanged("CurrentProgress");
+                OnPropertyChanged("CurrentProgressString");
             }
         }
         /// <summary>
