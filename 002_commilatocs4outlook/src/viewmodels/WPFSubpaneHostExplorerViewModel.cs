@@ -179,7 +179,7 @@ namespace com.milato.cs4outlook.viewmodels
         /// <summary>
         /// Index 0 always means "all accounts" and yields the match-everything pattern, whatever
         /// string AvailableAccounts holds at 0. Any higher index returns the account string, which
-        /// MatchRegex uses directly as an unanchored, case-insensitive pattern. So an address only
+        /// MatchRegex matches as literal text, unanchored and case-insensitive. So an address only
         /// has to contain that text to match.
         /// </summary>
         public string GetSelectedAccountValue => SelectedAccountIndex > 0 ? AvailableAccounts[SelectedAccountIndex] : Wildcard;
@@ -580,7 +580,8 @@ namespace com.milato.cs4outlook.viewmodels
         private bool MatchRegex(string pattern, string value) {
             // The compiled regex is cached and rebuilt only when the pattern text differs from the
             // cached one. A filter pass therefore compiles at most once.
-            if (filterRegex == null || !filterRegex.ToString().Equals(pattern)) filterRegex = new Regex(pattern, RegexOptions.IgnoreCase);
+            var regexPattern = pattern == Wildcard ? pattern : Regex.Escape(pattern);
+            if (filterRegex == null || !filterRegex.ToString().Equals(regexPattern)) filterRegex = new Regex(regexPattern, RegexOptions.IgnoreCase);
             return filterRegex.Match(value).Success;
         }
 
