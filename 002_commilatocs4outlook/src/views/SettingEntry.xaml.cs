@@ -462,6 +462,7 @@ namespace com.milato.cs4outlook.views
                     // This row is always read-only. It only displays the bound value and gets no
                     // name, tooltip or visibility binding.
                     this.IsEnabled = false;
+                    lbSettingValue.Visibility = Visibility.Visible;
                     System.Windows.Data.Binding b47 = new System.Windows.Data.Binding("SettingsBindObj.AllowSettingsFromPropertyFiles");
                     b47.Source = this.DataContext;
                     b47.UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged;
