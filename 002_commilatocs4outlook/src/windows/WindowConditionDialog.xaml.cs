@@ -48,6 +48,8 @@ namespace com.milato.cs4outlook.windows
 
             Loaded += (c, d) =>
             {
+                if (this.ResponsibleInspector == null)
+                    return;
                 // Centers the dialog over the inspector window. Example: inspector Left 100 and
                 // Width 800 with dialog Width 450 gives 100 + 400 - 225 = 275, then multiplied by
                 // the DPI scale factor.
