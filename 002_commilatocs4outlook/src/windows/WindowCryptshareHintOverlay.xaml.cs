@@ -36,6 +36,7 @@ namespace com.milato.cs4outlook.windows
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             Inspector currentInspector = AddinModule.CurrentInstance.OutlookApp.ActiveInspector();
+            if (currentInspector == null) return;
 
             // Scales the compose window's bounds by the DPI factor so the overlay covers it
             // exactly.
