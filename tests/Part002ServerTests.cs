@@ -136,6 +136,7 @@ namespace tests
             {
                 c["ClientSettings"]["automaticVerificationTimespan"]["Value"] = "40";
                 c["ClientSettings"]["showTermsOfUse"]["Value"] = "false";
+                c["ClientSettings"]["logLevel"]["Value"] = "4";
             });
             // a second account on the same server, its address as Outlook gives it
             var bob = new AccountSettingsObj { EMailAddress = "Bob@Example.org", ServerUrl = server.Url };
@@ -147,6 +148,11 @@ namespace tests
             Assert.Equal("40", settings["automaticVerificationTimespan"].Value);
             Assert.Equal("false", settings["showTermsOfUse"].Value);
             Assert.Equal(AddonOptionRestriction.ReadOnly, settings["showTermsOfUse"].Restriction);
+            // the server's log level (4, Warn) logs from there up to Fatal
+            ControllerSettingsStatic.CheckIfLoggingWasActivatedInSomeAccounts();
+            var rule = LogManager.Configuration.LoggingRules.First();
+            Assert.False(rule.IsLoggingEnabledForLevel(LogLevel.Info));
+            Assert.True(rule.IsLoggingEnabledForLevel(LogLevel.Fatal));
 
             // The user's value of an editable option stays; a read-only option takes the server's again.
             settings["automaticVerificationTimespan"].Value = "90";

@@ -134,12 +134,13 @@ namespace tests
         /// with its case); this add-in's own key (com.milato.cs4outlook.AddinModule) stays as it is. Mono's registry
         /// lower-cases key names, so there the earlier version's key no longer matches: its switch-off is asserted only
         /// where the key keeps its case. Without any add-in keys the switch-off fails (as a refused write does for a
-        /// normal user under HKLM); the import runs before it and stays (saved with the settings at shut-down).
+        /// normal user under HKLM); the import runs before it and stays (saved with the settings at shut-down). An
+        /// earlier version that kept no proxy port (an empty entry) is taken over all the same.
         /// </summary>
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void J31_StartupTakesOverTheEarlierVersionAndSwitchesItOff(bool addinKeys)
+        [InlineData(true, "3128")]
+        [InlineData(false, "")]
+        public void J31_StartupTakesOverTheEarlierVersionAndSwitchesItOff(bool addinKeys, string proxyPort)
         {
             // the test process's machine registry is a folder beside the tests (MONO_REGISTRY_PATH, tests.csproj)
             Assert.NotNull(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"));
@@ -158,7 +159,7 @@ namespace tests
             Directory.CreateDirectory(v1);
             File.WriteAllText(Path.Combine(v1, "CS4OutlookUserConfig.xml"), "<cs4outlook><configuration>"
                 + "<entry id=\"url\" userenabled=\"false\">https://v1.example.org</entry><entry id=\"proxy_url\" userenabled=\"true\">proxy.example.org</entry>"
-                + "<entry id=\"proxy_port\" userenabled=\"true\">3128</entry><entry id=\"proxy_checked\" userenabled=\"true\">true</entry></configuration></cs4outlook>");
+                + "<entry id=\"proxy_port\" userenabled=\"true\">" + proxyPort + "</entry><entry id=\"proxy_checked\" userenabled=\"true\">true</entry></configuration></cs4outlook>");
             File.WriteAllText(Path.Combine(v1, "CS4OutlookUserPref.xml"), "<cs4outlook><preferences><entry id=\"phone\">+49 170 1234567</entry></preferences></cs4outlook>");
             try
             {
@@ -168,7 +169,7 @@ namespace tests
                 Assert.Equal("https://v1.example.org", account.ServerUrl);
                 Assert.Equal("+49 170 1234567", account.SenderPhone);
                 Assert.Equal(ProxyTypes.DefinedProxy, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyType);
-                Assert.Equal(3128, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyPort);
+                Assert.Equal(proxyPort == "" ? 0 : 3128, PersistentDataModelUserSettings.Instance.GlobalUserSettings.ProxyPort);
                 // saved at shut-down, the taken-over settings load again
                 ControllerSystemIOStatic.AddInShutDown();
                 ControllerSystemIOStatic.LoadUserSettings(Path.Combine(AppData, "CS4OutlookUserConfig.xml"));
@@ -243,16 +244,20 @@ namespace tests
         /// The label menu comes from the classification file beside the add-in, chosen by the sender account's server.
         /// Picking a label stops at AddinModule.StartSendWithCryptshare, whose body names the compose pane's WPF types (Mono
         /// cannot compile it); the send-time rules (header, subject, lists, category) run only with that pane (SendButtonPressed).
+        /// A preselection that names no label selects the first. The server is one on this machine that is not there.
         /// </summary>
-        [Fact]
-        public void J10_ComposeMailGetsTheLabelsOfItsAccountsServerPreselected()
+        [Theory]
+        [InlineData("internal", "Internal", 6)]
+        [InlineData("withdrawn", "Public", 12)]
+        public void J10_ComposeMailGetsTheLabelsOfItsAccountsServerPreselected(string preselectionId, string label, int colorId)
         {
             string file = Path.Combine(Path.GetDirectoryName(typeof(AddinModule).Assembly.Location), "CS4OutlookEmailClassifications.xml");
             var session = (Outlook.NameSpaceClass)new Outlook.Application().Session;
             string sender = session.Accounts.Count > 0 ? session.Accounts[1].SmtpAddress : session.AddAccount("Classifier", "classifier@example.com").SmtpAddress;
             UserConfig("<UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly><UserAccounts><AccountSettingsObj><EMailAddress>" + sender
-                + "</EMailAddress><ServerUrl>https://transfer.example.com</ServerUrl></AccountSettingsObj></UserAccounts>");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configurationfiles", "CS4OutlookEmailClassifications.xml"), file, true);
+                + "</EMailAddress><ServerUrl>http://127.0.0.1:9</ServerUrl></AccountSettingsObj></UserAccounts>");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configurationfiles", "CS4OutlookEmailClassifications.xml"))
+                .Replace("https://transfer.example.com/", "http://127.0.0.1:9/").Replace("<PreselectionId>internal<", "<PreselectionId>" + preselectionId + "<"));
             try
             {
                 AddinModule module = Start();
@@ -263,8 +268,8 @@ namespace tests
 
                 var menu = module.adxRibbonMenu_EmailClassification;
                 Assert.True(menu.Enabled);
-                Assert.Equal("Internal", menu.ScreenTip);
-                Assert.Equal(6, menu.Image);
+                Assert.Equal(label, menu.ScreenTip);
+                Assert.Equal(colorId, menu.Image);
                 menu.PerformCreate();
                 Assert.Equal(new[] { "Public", "Internal", "Confidential" }, menu.Controls.OfType<ADXRibbonButton>().Select(b => b.Caption));
                 mail.Close(Outlook.OlInspectorClose.olDiscard);
