@@ -337,7 +337,6 @@ namespace com.milato.cs4outlook.custom.main
                 {
                     var mailItem = _inspector.CurrentItem as Outlook.MailItem;
 
-                    //Changed to GetAllRecipientAddressEntriesFormOutlookMail due to issue #321136.
                     var listOfRecipientsAddressEntries = EmailDataHelper
                         .GetAllRecipientAddressEntriesFormOutlookMail(mailItem)
                         .Select(x => x.Item2).ToList();

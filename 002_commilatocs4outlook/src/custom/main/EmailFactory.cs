@@ -187,7 +187,6 @@ namespace com.milato.cs4outlook.custom.main
                                 originalRdoMail.BodyFormat,
                                 dynModTransDia.QuickConnectionUserStates);
 
-                        //#298763
                         bool sentMail = false;
 
                         // Send TO
@@ -252,7 +251,6 @@ namespace com.milato.cs4outlook.custom.main
                             if (transUploadInfoObj.SentMessageEntryID == null)
                                 return false;
 
-                            // #131167, #131244
                             ControllerSystemIOStatic.SaveTransferHistory();
                             // History is saved before the temp folder and the original draft are
                             // deleted, so a failure during deletion still leaves the transfer
@@ -260,7 +258,6 @@ namespace com.milato.cs4outlook.custom.main
                             ControllerSystemIOStatic.DeleteTempFolder(originalRdoMail.EntryID);
                             RedemptionHelper.DeleteMailItem(originalRdoMail.EntryID);
 
-                            // #152968
                             int imSend;
                             string reg64Key = null;
                             try
@@ -294,14 +291,14 @@ namespace com.milato.cs4outlook.custom.main
                                 }
                                 catch (Exception ex)
                                 {
-                                    log.Warn(ex, "Failed to send or receive!"); //#314214
+                                    log.Warn(ex, "Failed to send or receive!");
                                     throw new MailboxException(LanguageDictionary.Current.Translate<string>("ExceptionDescriptionSendAndReceive", "Text"), ex);
                                 }
                             }
                         }
                         else
                         {
-                            //#298706 Move mail to drafts
+                            // Move mail to drafts
                             log.Trace("Copy mail to draft.");
                             // On failure the message is copied back into the sender's drafts and
                             // the original is removed, so the user can retry from drafts.
