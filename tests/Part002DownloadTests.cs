@@ -11,7 +11,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace tests
 {
-    /// <summary>J13: what becomes of a downloaded transfer, as the download settings of its kind say.</summary>
+    /// <summary>What becomes of a downloaded transfer, as the download settings of its kind say.</summary>
     [Collection("Outlook stand-in process")]
     public class Part002DownloadTests : IDisposable
     {
@@ -36,7 +36,7 @@ namespace tests
         }
 
         [Fact]
-        public void J13_DownloadedMessageIsImportedAndFilesGoWhereTheSettingsSay()
+        public void DownloadedMessageIsImportedAndFilesGoWhereTheSettingsSay()
         {
             var outlook = new Outlook.Application();
             Part002StartupTests.Load(outlook);

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace tests
 {
-    /// <summary>J8: the rules that keep the pane open (must use) or closed (must not use).</summary>
+    /// <summary>The rules that keep the pane open (must use) or closed (must not use).</summary>
     public class Part002RuleTests
     {
         [Theory]

@@ -130,7 +130,7 @@ namespace tests
         }
 
         [Fact]
-        public void J26_ServerSettingsAreAppliedByTheirRestriction()
+        public void ServerSettingsAreAppliedByTheirRestriction()
         {
             server.Config(c =>
             {
@@ -174,14 +174,14 @@ namespace tests
         }
 
         [Fact]
-        public void J27_LogEventsAreForwardedUntilTheServerRefusesThem()
+        public void LogEventsAreForwardedUntilTheServerRefusesThem()
         {
             server.Config(c => c["RemoteLogging"] = new JObject { ["*"] = new JObject { ["IsEnabled"] = true, ["Level"] = "Info" } });
             LogManager.Configuration = LogManager.Configuration ?? new LoggingConfiguration();
             var remote = new RemoteLogging(PersistentDataModelUserSettings.Instance, new ClientProvider());
             remote.Configure().Wait();
             Assert.True(remote.IsRemoteLoggingEnabled);
-            var logger = LogManager.GetLogger("J27");
+            var logger = LogManager.GetLogger("forwarded");
             logger.Trace("below the level");
             logger.Info("forwarded entry");
             var file = Path.Combine(server.State, "logs", remote.ClientId + ".log");
@@ -197,7 +197,7 @@ namespace tests
         }
 
         [Fact]
-        public void J3_TheMailedCodeVerifiesTheSenderAndAWrongOneIsRefused()
+        public void TheMailedCodeVerifiesTheSenderAndAWrongOneIsRefused()
         {
             var outlook = Outlook();
             var client = ControllerServerIOStatic.GenerateClient(account);
@@ -217,7 +217,7 @@ namespace tests
         }
 
         [Fact]
-        public void J18_QuickActivationCodeOfOneClientActivatesAnother()
+        public void QuickActivationCodeOfOneClientActivatesAnother()
         {
             var first = Verified(ControllerServerIOStatic.GenerateClient(account), account.EMailAddress);
             ControllerServerIOStatic.EnableVerificationForQuick(first);
@@ -264,7 +264,7 @@ namespace tests
         }
 
         [Fact]
-        public void J11_RevocationIsOnlyForTheOwnTransferAndItsNoticeComesFromTheServerTemplate()
+        public void RevocationIsOnlyForTheOwnTransferAndItsNoticeComesFromTheServerTemplate()
         {
             var client = Verified(ControllerServerIOStatic.GenerateClient(account), account.EMailAddress);
             var file = Path.Combine(Directory.CreateDirectory(store).FullName, "report.pdf");
@@ -296,7 +296,7 @@ namespace tests
         }
 
         [Fact]
-        public void J21_RequestResponseDraftLinksTheServerUploadPage()
+        public void RequestResponseDraftLinksTheServerUploadPage()
         {
             var outlook = Outlook();
             var received = outlook.Deliver("bob@example.org", "Bob Builder", account.EMailAddress, "Hello", "<p>hi</p>");

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace tests
 {
-    /// <summary>J17: the transfer password sent as a text message through the configured HTTP gateway (its stand-in on a free port).</summary>
+    /// <summary>The transfer password sent as a text message through the configured HTTP gateway (its stand-in on a free port).</summary>
     // The process environment is shared: Part003Tests ends the processes started while it names its folder there.
     [Collection("Outlook stand-in process")]
     public class Part002SmsTests : IDisposable
@@ -61,7 +61,7 @@ namespace tests
             "31.12.2030", "20301231-ABC", "t1", "http://127.0.0.1", "Report", "s3cret pw");
 
         [Fact]
-        public void J17_PasswordMessageIsFilledFromTheTransferAndTakenByTheGateway()
+        public void PasswordMessageIsFilledFromTheTransferAndTakenByTheGateway()
         {
             var response = ControllerSmsGatewayStatic.Send(Message, Settings("POST", "to={RecipientNumber}", "text=Password for {EmailSubject} ({TrackingId}): {Password}"));
 

@@ -100,7 +100,7 @@ namespace tests
         }
 
         [Fact]
-        public void J28_LanguageFilesAreCopiedRenewedByTimestampAndRegistered()
+        public void LanguageFilesAreCopiedRenewedByTimestampAndRegistered()
         {
             UserConfig("<UILanguage>en-GB</UILanguage><UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly>");
             string languages = Path.Combine(AppData, "languages");
@@ -118,7 +118,7 @@ namespace tests
         }
 
         [Fact]
-        public void J30_RibbonShowsTheFullGroupAndHidesWhatTheSettingsHide()
+        public void RibbonShowsTheFullGroupAndHidesWhatTheSettingsHide()
         {
             UserConfig("<UseDefaultEmailAccountOnly>true</UseDefaultEmailAccountOnly><UseSimplifiedRibbonButtons>false</UseSimplifiedRibbonButtons><HideMakeAWishButton>true</HideMakeAWishButton>");
             AddinModule module = Start();
@@ -140,7 +140,7 @@ namespace tests
         [Theory]
         [InlineData(true, "3128")]
         [InlineData(false, "")]
-        public void J31_StartupTakesOverTheEarlierVersionAndSwitchesItOff(bool addinKeys, string proxyPort)
+        public void StartupTakesOverTheEarlierVersionAndSwitchesItOff(bool addinKeys, string proxyPort)
         {
             // the test process's machine registry is a folder beside the tests (MONO_REGISTRY_PATH, tests.csproj)
             Assert.NotNull(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"));
@@ -197,13 +197,13 @@ namespace tests
         /// that failure (ControllerExceptionsStatic, whose window is WPF) ends the run.
         /// </summary>
         [Fact]
-        public void J22_SupportPackageHoldsTheAddinsLog()
+        public void SupportPackageHoldsTheAddinsLog()
         {
             LoggingConfiguration old = LogManager.Configuration;
             LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(ServerProcess.Root, "002_commilatocs4outlook", "NLog.dll.nlog"));
             try
             {
-                LogManager.GetLogger("J22").Info("entry for the support package");
+                LogManager.GetLogger("support").Info("entry for the support package");
                 var stop = Assert.Throws<TypeLoadException>(() => ControllerSupportData.CreateSupportDataMail());
                 Assert.Contains("ControllerExceptionsStatic", stop.Message);
 
@@ -249,7 +249,7 @@ namespace tests
         [Theory]
         [InlineData("internal", "Internal", 6)]
         [InlineData("withdrawn", "Public", 12)]
-        public void J10_ComposeMailGetsTheLabelsOfItsAccountsServerPreselected(string preselectionId, string label, int colorId)
+        public void ComposeMailGetsTheLabelsOfItsAccountsServerPreselected(string preselectionId, string label, int colorId)
         {
             string file = Path.Combine(Path.GetDirectoryName(typeof(AddinModule).Assembly.Location), "CS4OutlookEmailClassifications.xml");
             var session = (Outlook.NameSpaceClass)new Outlook.Application().Session;
