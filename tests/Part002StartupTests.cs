@@ -77,7 +77,7 @@ namespace tests
         {
             var outlook = new Outlook.Application();
             // With a main window the start-up's worker ends by releasing the explorer, which refuses the
-            // stand-in's object (no COM object) on a pool thread: that would end the test process.
+            // stand-in's object (no COM object): the report of that error is a WPF window, so start-up would not finish.
             Outlook.ApplicationClass.Windowless = true;
             var module = Load(outlook);
             AddinModuleEvents.Instance.adxOutlookEvents.RaiseStartup();
