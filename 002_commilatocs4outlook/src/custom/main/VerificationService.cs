@@ -120,12 +120,19 @@ namespace com.milato.cs4outlook.custom.main
                 {
                     _countDownTimer.Stop();
                     // The scan runs through the UI element's dispatcher. BeginInvoke returns at
-                    // once, so exceptions inside the lambda surface on the dispatcher and do not
-                    // reach the catch below.
+                    // once, so exceptions inside the lambda do not reach the catch below; the
+                    // lambda reports them itself.
                     _uiElement.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        string vericode = SearchVerificationCodeManual();
-                        OnVerificationSearchFinished(this, new VerificationEventArgs(vericode));
+                        try
+                        {
+                            string vericode = SearchVerificationCodeManual();
+                            OnVerificationSearchFinished(this, new VerificationEventArgs(vericode));
+                        }
+                        catch (Exception ex)
+                        {
+                            OnVerificationSearchFinished(this, new VerificationEventArgs(ex));
+                        }
                     }));
 
                 }
