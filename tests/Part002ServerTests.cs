@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -171,6 +172,19 @@ namespace tests
             Assert.Equal("90", settings["automaticVerificationTimespan"].Value);
             ControllerSettingsStatic.GenerateDefaultSettingsForEachMailAccount("carol@example.org");
             Assert.False(settings["automaticVerificationTimespan"].IsInitialValue);
+        }
+
+        [Fact]
+        public void SwitchedOffCertificateChecksSpareOnlyTheAccountsServers()
+        {
+            ControllerServerIOStatic.ActivateSslEncryption(false);
+            try
+            {
+                var check = ServicePointManager.ServerCertificateValidationCallback;
+                Assert.True(check(WebRequest.Create(server.Url + "/api/"), null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+                Assert.False(check(WebRequest.Create("https://other.example.org/"), null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            }
+            finally { ControllerServerIOStatic.ActivateSslEncryption(true); }
         }
 
         [Fact]

@@ -177,7 +177,8 @@ namespace com.milato.cs4outlook.controllers.main
         /// <summary>
         /// Activates SSL encryption.
         /// </summary>
-        /// <param name="value">when true, SSL is active</param>
+        /// <param name="value">when true, SSL is active; when false, the servers of the user's accounts are
+        /// taken without a valid certificate, and every other connection keeps its certificate check</param>
         public static void ActivateSslEncryption(bool value)
         {
             log.Trace("Activated SSL encryption: {0}.", value);
@@ -185,7 +186,10 @@ namespace com.milato.cs4outlook.controllers.main
                 ServicePointManager.ServerCertificateValidationCallback = null;
             else
                 ServicePointManager.ServerCertificateValidationCallback +=
-                    (sender, cert, chain, sslPolicyErrors) => { return true; };
+                    (sender, cert, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None
+                        || PersistentDataModelUserSettings.Instance.UserAccounts.Any(account =>
+                            Uri.TryCreate(account.ServerUrl, UriKind.Absolute, out var server)
+                            && string.Equals(server.Host, (sender as WebRequest)?.RequestUri.Host, StringComparison.OrdinalIgnoreCase));
         }
 
         public static void SetProxyServerReachability(ProxyTypes type, string proxyUrl, int port,
